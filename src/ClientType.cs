@@ -1,0 +1,7 @@
+public enum ClientType
+{
+    Server,
+    Editor,
+    WebGL,
+    Standalone
+}

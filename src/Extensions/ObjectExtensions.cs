@@ -1,0 +1,18 @@
+/*
+ * Copies an object by serializing it to JSON and back, so the copy holds only what the serializer
+ * writes and reads.
+ */
+using Helpers.Json;
+
+namespace Extensions
+{
+    public static class ObjectExtensions
+    {
+        public static T DeepCopy<T>(this T inputObject)
+        {
+            var json = JsonHelper.SerializeObject(inputObject);
+            var copyObject = JsonHelper.DeserializeObject<T>(json);
+            return copyObject;
+        }
+    }
+}

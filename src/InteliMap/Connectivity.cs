@@ -1,0 +1,10 @@
+namespace InteliMap
+{
+    public enum Connectivity
+    {
+        FourWay,
+        EightWay,
+        Hexagonal
+    }
+
+}

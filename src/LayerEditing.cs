@@ -1,0 +1,7 @@
+/// <summary>
+/// Which layer of the tilemap is being edited
+/// </summary>
+public enum LayerEditing
+{
+    None, Tile, Layer1, Layer2, Layer3, Layer4
+}

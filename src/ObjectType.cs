@@ -1,0 +1,8 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public enum ObjectType
+{
+    Tile, Prop, Mob, Npc
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Prop : MonoBehaviour
+{
+    public ObjectPool pool { get; set; }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class TextureObject
+{
+    public string spriteName;
+
+    public Texture2D texture;
+}

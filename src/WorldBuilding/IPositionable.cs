@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace WorldBuilding {
+    /// <summary>
+    /// Marks an object that has a Positionable
+    /// </summary>
+    public interface IPositionable
+    {
+        public Positionable Positionable { get; }
+    }
+}
