@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
-using static UIColorPicker;
 using System.Text.RegularExpressions;
 using UnityEngine.SceneManagement;
 using System;
@@ -279,7 +278,7 @@ public class PipelineRequester : MonoBehaviour
             });
     }
     public IEnumerator GenerateImage (string url, string[] spriteNames, string[] input, (int, int)[] wH, string prompts, LoadImageCallback callback, string split = "none", float guidance_scale = 7.5f, float strength = 0.8f, string req_type = "asset") {
-        if (spriteGenerateDialog.isMagendaModel()) {
+        if (spriteGenerateDialog.isElnenoModel()) {
             req_type = "asset";
         } else if (spriteGenerateDialog.isTileModel()) {
             req_type = "tile";

@@ -1561,7 +1561,7 @@ public class TilePlacement : IBiome
             return null;
         }
         
-        props.Add(_id, new List<PropData>());
+        this.props.Add(_id, new List<PropData>());
         
         mapStatus[_id] = true;
         

@@ -6,11 +6,9 @@
  */
 using System.Runtime.CompilerServices;
 using Database.Items;
-using Database.TilePalettes;
 using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;
-using TileBiome;
 
 public class WorldBuilder : MonoBehaviour
 {

@@ -7,10 +7,8 @@ using Helpers;
 using Helpers.Events;
 using TMPro;
 using UI.Abstract;
-using UI.ScriptableObjects.Lists;
 using UnityEngine;
 using UnityEngine.UI;
-using WorldBuilding.Data;
 
 namespace UI
 {

@@ -9,7 +9,7 @@ namespace DungeonProcGen.Generate
 		// Get direction of corridor
 		public ContainerDirection direction {
 			get {
-				return width > height ? ContainerDirection.Horizontal : ContainerDirection.Vertical;
+				return width > height ? ContainerDirection.horizontal : ContainerDirection.vertical;
 			}
 		}
 	}

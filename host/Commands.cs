@@ -1,0 +1,131 @@
+// The host's commands: the user's clicks, typing, keys and mouse, passed on to the game, and a dump
+// of what the screen would show.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using InteliMap;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.Tilemaps;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class Commands
+    {
+        public static bool Run(string line)
+        {
+            string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0) return true;
+            Console.WriteLine("> " + line);
+            switch (w[0])
+            {
+                case "quit": return false;
+                case "frames": Frames(int.Parse(w[1])); return true;
+                case "key": Input.PressKey(Key(w[1])); Frames(1); return true;
+                case "hold":
+                    Input.SetKey(Key(w[1]), true);
+                    Frames(int.Parse(w[2]));
+                    Input.SetKey(Key(w[1]), false);
+                    return true;
+                case "mouse": Input.mousePosition = new Vector3(F(w[1]), F(w[2]), 0); Frames(1); return true;
+                case "drag": Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); return true;
+                case "scene": SceneManager.LoadScene(w[1]); Frames(1); return true;
+            }
+            // A name may hold spaces where it is the command's last word.
+            string name = w[0] is "type" or "choose" ? w[1] : string.Join(" ", w.Skip(1));
+            GameObject go = w.Length > 1 ? Find(name) : null;
+            if (w[0] == "dump" && w.Length == 1)
+            {
+                foreach (GameObject root in EngineLoop.live.Where(g => g.transform.parent == null).ToArray()) Dump(root, 0);
+                return true;
+            }
+            if (go == null)
+            {
+                Console.WriteLine(w.Length > 1 ? "no object named " + name : "unknown command " + w[0]);
+                return true;
+            }
+            switch (w[0])
+            {
+                case "dump": Dump(go, 0); return true;
+                case "click" when go.GetComponent<Button>() is Button b:
+                    if (!b.interactable || !go.activeInHierarchy) { Console.WriteLine(name + " is not interactable"); break; }
+                    if (EventSystem.current) EventSystem.current.currentSelectedGameObject = go;
+                    b.onClick.Invoke();
+                    break;
+                case "type" when go.GetComponent<TMP_InputField>() is TMP_InputField f:
+                    f.Type(string.Join(" ", w.Skip(2)));
+                    break;
+                case "toggle" when go.GetComponent<Toggle>() is Toggle t: t.isOn = !t.isOn; break;
+                case "choose" when go.GetComponent<TMP_Dropdown>() is TMP_Dropdown d: d.value = int.Parse(w[2]); break;
+                default: Console.WriteLine("cannot " + w[0] + " " + name); return true;
+            }
+            Frames(1);
+            return true;
+        }
+
+        public static void Frames(int n)
+        {
+            for (int i = 0; i < n; i++) EngineLoop.Frame();
+        }
+
+        static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+        static KeyCode Key(string s) => Enum.Parse<KeyCode>(s, true);
+
+        static GameObject Find(string name) =>
+            EngineLoop.live.Where(go => go.name == name).OrderBy(go => go.activeInHierarchy ? 0 : 1).FirstOrDefault();
+
+        static void Drag(Vector2 from, Vector2 to)
+        {
+            const int steps = 10;
+            var data = new PointerEventData { position = from };
+            Input.mousePosition = from;
+            Input.SetMouseButton(0, true);
+            Frames(1);
+            foreach (var h in Handlers<IBeginDragHandler>()) h.OnBeginDrag(data);
+            for (int i = 1; i <= steps; i++)
+            {
+                Vector2 next = Vector2.Lerp(from, to, i / (float)steps);
+                data = new PointerEventData { position = next, delta = next - data.position };
+                Input.mousePosition = next;
+                foreach (var h in Handlers<IDragHandler>()) h.OnDrag(data);
+                Frames(1);
+            }
+            foreach (var h in Handlers<IEndDragHandler>()) h.OnEndDrag(data);
+            Input.SetMouseButton(0, false);
+            Frames(1);
+        }
+
+        static T[] Handlers<T>() =>
+            EngineLoop.live.Where(go => go.activeInHierarchy).SelectMany(go => go.eComponents.OfType<T>()).ToArray();
+
+        static void Dump(GameObject go, int depth)
+        {
+            var s = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
+            if (!go.activeSelf) s.Append(" [inactive]");
+            Vector3 p = go.transform.position;
+            s.Append(FormattableString.Invariant($" pos=({p.x:0.##}, {p.y:0.##})"));
+            foreach (Component c in go.eComponents)
+            {
+                switch (c)
+                {
+                    case SpriteRenderer r when r.sprite != null: s.Append(" sprite=").Append(r.sprite.name); break;
+                    case Image i when i.sprite != null: s.Append(" image=").Append(i.sprite.name); break;
+                    case Text t: s.Append(" text=\"").Append(t.text).Append('"'); break;
+                    case TMP_Text t: s.Append(" text=\"").Append(t.text).Append('"'); break;
+                    case TMP_InputField f: s.Append(" input=\"").Append(f.text).Append('"'); break;
+                    case Toggle t: s.Append(" on=").Append(t.isOn); break;
+                    case TMP_Dropdown d when d.options.Count > d.value: s.Append(" choice=\"").Append(d.options[d.value].text).Append('"'); break;
+                    case Tilemap m: s.Append(" tiles=").Append(m.Count); break;
+                    case InteliMapGenerator g: s.Append(" generations=").Append(g.generations); break;
+                }
+            }
+            Console.WriteLine(s);
+            for (int i = 0; i < go.transform.childCount; i++) Dump(go.transform.GetChild(i).gameObject, depth + 1);
+        }
+    }
+}

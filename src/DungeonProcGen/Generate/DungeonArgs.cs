@@ -1,0 +1,8 @@
+namespace DungeonProcGen.Generate
+{
+	// Arguments of dungeon generation
+	class DungeonArgs
+	{
+		public string seed = "";
+	}
+}
