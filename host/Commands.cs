@@ -120,7 +120,10 @@ namespace Host
                     case TMP_InputField f: s.Append(" input=\"").Append(f.text).Append('"'); break;
                     case Toggle t: s.Append(" on=").Append(t.isOn); break;
                     case TMP_Dropdown d when d.options.Count > d.value: s.Append(" choice=\"").Append(d.options[d.value].text).Append('"'); break;
-                    case Tilemap m: s.Append(" tiles=").Append(m.Count); break;
+                    case Tilemap m:
+                        s.Append(" tiles=").Append(m.Tiles.Count()).Append(" (")
+                            .AppendJoin(", ", m.Tiles.GroupBy(t => t.name).OrderBy(g => g.Key).Select(g => g.Key + " " + g.Count())).Append(')');
+                        break;
                     case InteliMapGenerator g: s.Append(" generations=").Append(g.generations); break;
                 }
             }

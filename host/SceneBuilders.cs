@@ -11,6 +11,8 @@ namespace Host
         public static void Register()
         {
             EngineLoop.RegisterScene("InteliMap", InteliMap);
+            EngineLoop.RegisterScene("World", Forest);
+            EngineLoop.RegisterScene("Forest", Forest);
         }
 
         static GameObject Make(string name, GameObject parent = null)
@@ -27,6 +29,49 @@ namespace Host
             return c;
         }
 
+        // Fills the serialized fields the scene left empty as a plain scene would: a component of the
+        // field's type on the object or its children, else, for the engine's own types, a new child
+        // named after the field (a blank button, text, panel, …) or a blank sprite; and, as the engine's
+        // deserializer does, empty arrays, lists and strings.
+        static T Wire<T>(T c) where T : Component
+        {
+            for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    object value = f.GetValue(c);
+                    bool engineType = f.FieldType.Assembly == typeof(GameObject).Assembly;
+                    if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || value is UnityEngine.Object o && o != null) continue;
+                    if (value == null && f.FieldType.IsArray)
+                        f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    else if (value == null && f.FieldType == typeof(string))
+                        f.SetValue(c, "");
+                    else if (value == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                        f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                    else if (f.FieldType == typeof(GameObject))
+                        f.SetValue(c, Make(f.Name, c.gameObject));
+                    else if (f.FieldType == typeof(Sprite))
+                        f.SetValue(c, BlankSprite(f.Name));
+                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && FindIn(c, f.FieldType) is Component found)
+                        f.SetValue(c, found);
+                    else if (typeof(Transform).IsAssignableFrom(f.FieldType))
+                        f.SetValue(c, Make(f.Name, c.gameObject).transform);
+                    else if (f.FieldType == typeof(TMPro.TMP_Text))
+                        f.SetValue(c, Make(f.Name, c.gameObject).AddComponent<TMPro.TextMeshProUGUI>());
+                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && engineType && !f.FieldType.IsAbstract)
+                        f.SetValue(c, Make(f.Name, c.gameObject).AddComponent(f.FieldType));
+                }
+            }
+            return c;
+        }
+
+        static Component FindIn(Component c, Type type)
+        {
+            foreach (Component found in c.GetComponentsInChildren<Component>())
+                if (type.IsInstanceOfType(found)) return found;
+            return null;
+        }
+
         // Sets a field as the scene data would, private and inherited ones too; the engine's own
         // components hold theirs in properties.
         static void Set(object target, string field, object value)
@@ -40,13 +85,20 @@ namespace Host
             throw new ArgumentException(target.GetType().Name + " has no field " + field);
         }
 
+        // A blank placeholder sprite of the given name.
+        static Sprite BlankSprite(string name)
+        {
+            Sprite sprite = Sprite.Create(new Texture2D(16, 16), new Rect(0, 0, 16, 16), new Vector2(0.5f, 0.5f), 100);
+            sprite.name = name;
+            return sprite;
+        }
+
         // A blank placeholder tile of the given name.
         static UnityEngine.Tilemaps.Tile BlankTile(string name)
         {
             var tile = (UnityEngine.Tilemaps.Tile)ScriptableObject.CreateInstance(typeof(UnityEngine.Tilemaps.Tile));
             tile.name = name;
-            tile.sprite = Sprite.Create(new Texture2D(16, 16), new Rect(0, 0, 16, 16), new Vector2(0.5f, 0.5f), 100);
-            tile.sprite.name = name;
+            tile.sprite = BlankSprite(name);
             return tile;
         }
     }

@@ -36,6 +36,7 @@ public class ArgumentReader: MonoBehaviour
                 MapPrompt = args[i + 1];
             }else if(args[i] == "--mapType")
             {
+                MapType = args[i + 1];
             }
         }
     }

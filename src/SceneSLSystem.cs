@@ -1,12 +1,11 @@
 /*
- * Saves and loads maps as PlayFab title data. A save stores a MapData under a new "MapId_" key
+ * Saves and loads maps as PlayFab title data, through the server API as the game's server does. A save stores a MapData under a new "MapId_" key
  * and logs the key; a load reads the key back and hands its data to WorldBuilder, or calls
  * onFailure when the key is unknown.
  */
 using System;
 using Newtonsoft.Json;
 using PlayFab;
-using PlayFab.ClientModels;
 using PlayFab.ServerModels;
 using UnityEngine;
 
@@ -36,7 +35,7 @@ public class SceneSLSystem : MonoBehaviour
 
     public void LoadBiome(string mapId, Action onFailure)
     {
-        PlayFabClientAPI.GetTitleData(new GetTitleDataRequest(), (result) =>
+        PlayFabServerAPI.GetTitleData(new GetTitleDataRequest(), (result) =>
         {
             if (result.Data == null || !result.Data.ContainsKey(mapId))
             {

@@ -767,6 +767,7 @@ public class TilePlacement : IBiome
 
     private void ClearSmallLakes(int startX, int startY, string _id)
     {
+        List<List<int>> water = waterGrid[_id].ConvertAll(row => new List<int>(row));
         for (int i = 0; i < data.forest.Size; i++)
         {
             for (int j = 0; j < data.forest.Size; j++)
@@ -777,42 +778,42 @@ public class TilePlacement : IBiome
                     
                     if (i > 0 && j > 0 && i < data.forest.Size - 1 && j < data.forest.Size - 1)
                     {
-                        if (waterGrid[_id][i - 1][j] == 1)
+                        if (water[i - 1][j] == 1)
                         {
                             size++;
                         }
 
-                        if (waterGrid[_id][i + 1][j] == 1)
+                        if (water[i + 1][j] == 1)
                         {
                             size++;
                         }
                         
-                        if (waterGrid[_id][i][j - 1] == 1)
+                        if (water[i][j - 1] == 1)
                         {
                             size++;
                         }
                         
-                        if (waterGrid[_id][i][j + 1] == 1)
+                        if (water[i][j + 1] == 1)
                         {
                             size++;
                         }
                         
-                        if (waterGrid[_id][i - 1][j - 1] == 1)
+                        if (water[i - 1][j - 1] == 1)
                         {
                             size++;
                         }
 
-                        if (waterGrid[_id][i + 1][j + 1] == 1)
+                        if (water[i + 1][j + 1] == 1)
                         {
                             size++;
                         }
                         
-                        if (waterGrid[_id][i - 1][j + 1] == 1)
+                        if (water[i - 1][j + 1] == 1)
                         {
                             size++;
                         }
                         
-                        if (waterGrid[_id][i + 1][j - 1] == 1)
+                        if (water[i + 1][j - 1] == 1)
                         {
                             size++;
                         }
@@ -1562,6 +1563,7 @@ public class TilePlacement : IBiome
         }
         
         this.props.Add(_id, new List<PropData>());
+        objects[_id] = new List<GameObject>();
         
         mapStatus[_id] = true;
         

@@ -46,9 +46,8 @@ public class WorldBuilder : MonoBehaviour
     private void GenerateWorld(IBiome biome)
     {
         SetNewBiome(biome);
-        biome.Init();
-        pipeline.CurrentBiome = biome;
         pipeline.objectPools = biome.getObjectPools();
+        pipeline.Init(biome);
         ((TilePlacement)biome).CheckForColliders();
         EditingUI.Instance.InitEditItemObjects();
     }

@@ -72,9 +72,9 @@ namespace PlayFab
             PlayFabStore.Reply(new LoginResult(), resultCallback, null, errorCallback);
         }
 
-        public static void GetTitleData(GetTitleDataRequest request, Action<GetTitleDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+        public static void GetTitleData(ClientModels.GetTitleDataRequest request, Action<ClientModels.GetTitleDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            PlayFabStore.Reply(new GetTitleDataResult { Data = PlayFabStore.Read().TitleData }, resultCallback, PlayFabStore.NotLoggedIn(), errorCallback);
+            PlayFabStore.Reply(new ClientModels.GetTitleDataResult { Data = PlayFabStore.Read().TitleData }, resultCallback, PlayFabStore.NotLoggedIn(), errorCallback);
         }
 
         public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
@@ -111,6 +111,11 @@ namespace PlayFab
             });
             PlayFabStore.Reply(new SetTitleDataResult(), resultCallback, null, errorCallback);
         }
+
+        public static void GetTitleData(ServerModels.GetTitleDataRequest request, Action<ServerModels.GetTitleDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+        {
+            PlayFabStore.Reply(new ServerModels.GetTitleDataResult { Data = PlayFabStore.Read().TitleData }, resultCallback, null, errorCallback);
+        }
     }
 }
 
@@ -131,4 +136,6 @@ namespace PlayFab.ServerModels
 {
     public class SetTitleDataRequest { public string Key; public string Value; }
     public class SetTitleDataResult { }
+    public class GetTitleDataRequest { }
+    public class GetTitleDataResult { public Dictionary<string, string> Data; }
 }

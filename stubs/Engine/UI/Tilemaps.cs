@@ -20,7 +20,7 @@ namespace UnityEngine.Tilemaps
             else tiles[position] = tile;
         }
 
-        internal int Count => tiles.Count;
+        internal IEnumerable<TileBase> Tiles => tiles.Values;
 
         // Host-facing: what the cell shows.
         public TileBase GetTile(Vector3Int position) => tiles.TryGetValue(position, out var tile) ? tile : null;

@@ -166,7 +166,7 @@ namespace UnityEngine
             float fx = x - ix, fy = y - iy, u = Fade(fx), v = Fade(fy);
             float n0 = Lerp(Grad(ix, iy, fx, fy), Grad(ix + 1, iy, fx - 1, fy), u);
             float n1 = Lerp(Grad(ix, iy + 1, fx, fy - 1), Grad(ix + 1, iy + 1, fx - 1, fy - 1), u);
-            return Clamp01(0.5f + Lerp(n0, n1, v) * 0.70710677f);
+            return Clamp01(0.5f + Lerp(n0, n1, v) * 0.7f);
         }
 
         static float Fade(float t) => t * t * t * (t * (t * 6 - 15) + 10);
@@ -175,8 +175,17 @@ namespace UnityEngine
         {
             uint h = (uint)ix * 374761393u + (uint)iy * 668265263u;
             h = (h ^ (h >> 13)) * 1274126177u;
-            float a = ((h ^ (h >> 16)) & 255) * (MathF.PI / 128f);
-            return MathF.Cos(a) * dx + MathF.Sin(a) * dy;
+            switch ((h ^ (h >> 16)) & 7)
+            {
+                case 0: return dx + dy;
+                case 1: return -dx + dy;
+                case 2: return dx - dy;
+                case 3: return -dx - dy;
+                case 4: return dx;
+                case 5: return -dx;
+                case 6: return dy;
+                default: return -dy;
+            }
         }
     }
 
