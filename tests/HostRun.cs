@@ -1,5 +1,6 @@
 // Runs the example host on a scene with the given commands and returns what it printed.
 using System;
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -23,6 +24,22 @@ namespace Tests
                 Console.SetOut(console);
             }
             return output.ToString();
+        }
+
+        // Runs the host as its own process, as a user starts it, so that the game reads its
+        // arguments from the command line; PLAYFAB_DATA points at the given file.
+        public static string Process(string commands, string playFabData, params string[] args)
+        {
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+            foreach (string arg in args) start.ArgumentList.Add(arg);
+            start.Environment["PLAYFAB_DATA"] = playFabData;
+            using Process host = System.Diagnostics.Process.Start(start);
+            host.StandardInput.Write(commands);
+            host.StandardInput.Close();
+            string output = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            return output;
         }
     }
 }

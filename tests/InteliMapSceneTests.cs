@@ -10,8 +10,8 @@ namespace Tests
             string output = HostRun.Output("hold D 30\nkey R\nkey F\ndump\nquit\n", "--scene", "InteliMap");
 
             Assert.Contains("Main Camera pos=(2.5, 0)", output);
-            Assert.Contains("Schematic1 pos=(0, 0) tiles=64 generations=1", output);
-            Assert.Contains("Schematic2 pos=(0, 0) tiles=64 generations=1", output);
+            Assert.Matches(@"Schematic1 pos=\(0, 0\) tiles=64 \(.*\) generations=1", output);
+            Assert.Matches(@"Schematic2 pos=\(0, 0\) tiles=64 \(.*\) generations=1", output);
             Assert.Contains("UI [inactive]", output);
             Assert.DoesNotContain("ERROR", output);
         }
@@ -21,7 +21,7 @@ namespace Tests
         {
             string output = HostRun.Output("frames 250\ndump Example5\nquit\n", "--scene", "InteliMap");
 
-            Assert.Contains("Generated1 pos=(0, 0) tiles=64 generations=2", output);
+            Assert.Matches(@"Generated1 pos=\(0, 0\) tiles=64 \(.*\) generations=2", output);
         }
     }
 }
