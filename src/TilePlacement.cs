@@ -315,6 +315,12 @@ public class TilePlacement : IBiome
     {
         type = type.ToLower().Trim();
 
+        if (type.Contains("dead"))
+            return deadTreePool;
+        if (type.Contains("dirt"))
+            return dirtRockPool;
+        if (type.Contains("grassrock"))
+            return grassRockPool;
         if (type.Contains("tall"))
         {
             return tallGrassPool;
