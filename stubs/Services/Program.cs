@@ -124,8 +124,14 @@ public static class ServicesProgram
             }
         });
 
+        MapRoutes(app, dataFolder);
         app.Start();
         return app;
+    }
+
+    // The routes of the other services, one file each.
+    static void MapRoutes(WebApplication app, string dataFolder)
+    {
     }
 
     static string Clean(string s) => Regex.Replace(s ?? "", @"[\d-]", string.Empty);
@@ -133,6 +139,7 @@ public static class ServicesProgram
     public static void Main(string[] args)
     {
         string folder = Environment.GetEnvironmentVariable("SERVICES_DATA") ?? "services-data";
-        Start(new[] { "http://127.0.0.1:5080", "http://127.0.0.1:65532" }, folder).WaitForShutdown();
+        // The URLs to listen on may be given as arguments.
+        Start(args.Length > 0 ? args : new[] { "http://127.0.0.1:5080", "http://127.0.0.1:65532" }, folder).WaitForShutdown();
     }
 }
