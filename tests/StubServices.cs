@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Microsoft.AspNetCore.Builder;
 
 namespace Tests
@@ -17,7 +18,13 @@ namespace Tests
         public StubServices(bool semanticDb = false)
         {
             string[] urls = semanticDb ? new[] { "http://127.0.0.1:0", "http://127.0.0.1:65532" } : new[] { "http://127.0.0.1:0" };
-            app = ServicesProgram.Start(urls, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+            string data = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            // The semantic DB address is fixed, so another run on this machine may hold it for a while.
+            for (int tries = 0; app == null; tries++)
+            {
+                try { app = ServicesProgram.Start(urls, data); }
+                catch (IOException) when (semanticDb && tries < 60) { Thread.Sleep(1000); }
+            }
             Url = app.Urls.First(u => !u.EndsWith(":65532"));
             Environment.SetEnvironmentVariable("STUB_SERVICES", Url);
         }
