@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -73,10 +74,14 @@ namespace UnityEngine.Networking
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
 
+        // Requests sent and not yet answered; the host waits for them.
+        internal static int inFlight;
+
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation();
-            Task.Run(async () => { await Run(); op.done = true; });
+            Interlocked.Increment(ref inFlight);
+            Task.Run(async () => { await Run(); op.done = true; Interlocked.Decrement(ref inFlight); });
             return op;
         }
 

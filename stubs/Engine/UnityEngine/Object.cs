@@ -79,12 +79,14 @@ namespace UnityEngine
         }
 
         // Copies every instance field below Object, like the engine's serialized copy; skipped: [NonSerialized] and
-        // readonly fields, delegates, and UnityEvents (runtime listeners are not copied; the clone keeps its own fresh event).
+        // readonly fields, delegates, and UnityEvents (the clone keeps its own fresh event, given only the persistent listeners).
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
             for (Type t = from.GetType(); t != typeof(Object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !IsUnityEvent(f.FieldType))
+                    if (f.GetValue(from) is Events.UnityEventBase e && f.GetValue(to) is Events.UnityEventBase fresh)
+                        fresh.CopyPersistent(e, v => Remap(v, map));
+                    else if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !IsUnityEvent(f.FieldType))
                         f.SetValue(to, Remap(f.GetValue(from), map));
         }
 
