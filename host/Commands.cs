@@ -1,13 +1,16 @@
 // The host's commands: the user's clicks, typing, keys and mouse, passed on to the game, and a dump
 // of what the screen would show.
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using InteliMap;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.Tilemaps;
 using UnityEngine.UI;
@@ -27,11 +30,13 @@ namespace Host
                 case "frames": Frames(int.Parse(w[1])); return true;
                 case "key": Input.PressKey(Key(w[1])); Frames(1); return true;
                 case "hold":
-                    Input.SetKey(Key(w[1]), true);
+                    foreach (string k in w[1].Split('+')) Input.SetKey(Key(k), true);
                     Frames(int.Parse(w[2]));
-                    Input.SetKey(Key(w[1]), false);
+                    foreach (string k in w[1].Split('+')) Input.SetKey(Key(k), false);
                     return true;
                 case "mouse": Input.mousePosition = new Vector3(F(w[1]), F(w[2]), 0); Frames(1); return true;
+                case "wheel": Input.SetAxis("Mouse ScrollWheel", F(w[1])); Frames(1); Input.SetAxis("Mouse ScrollWheel", 0); return true;
+                case "wait": Wait(); return true;
                 case "drag": Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); return true;
                 case "scene": SceneManager.LoadScene(w[1]); Frames(1); return true;
             }
@@ -40,6 +45,7 @@ namespace Host
             GameObject go = w.Length > 1 ? Find(name) : null;
             if (w[0] == "dump" && w.Length == 1)
             {
+                Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
                 foreach (GameObject root in EngineLoop.live.Where(g => g.transform.parent == null).ToArray()) Dump(root, 0);
                 return true;
             }
@@ -59,6 +65,7 @@ namespace Host
                 case "type" when go.GetComponent<TMP_InputField>() is TMP_InputField f:
                     f.Type(string.Join(" ", w.Skip(2)));
                     break;
+                case "select" when go.GetComponent<TMP_InputField>() is TMP_InputField f: f.onSelect.Invoke(f.text); break;
                 case "toggle" when go.GetComponent<Toggle>() is Toggle t: t.isOn = !t.isOn; break;
                 case "choose" when go.GetComponent<TMP_Dropdown>() is TMP_Dropdown d: d.value = int.Parse(w[2]); break;
                 default: Console.WriteLine("cannot " + w[0] + " " + name); return true;
@@ -76,8 +83,27 @@ namespace Host
 
         static KeyCode Key(string s) => Enum.Parse<KeyCode>(s, true);
 
-        static GameObject Find(string name) =>
-            EngineLoop.live.Where(go => go.name == name).OrderBy(go => go.activeInHierarchy ? 0 : 1).FirstOrDefault();
+        // NAME#N is the N-th object of that name, in the order they were made.
+        static GameObject Find(string name)
+        {
+            int at = name.LastIndexOf('#');
+            if (at > 0 && int.TryParse(name.Substring(at + 1), out int n))
+                return EngineLoop.live.Where(go => go.name == name.Substring(0, at)).ElementAtOrDefault(n - 1);
+            return EngineLoop.live.Where(go => go.name == name).OrderBy(go => go.activeInHierarchy ? 0 : 1).FirstOrDefault();
+        }
+
+        // Runs frames, a little apart as real frames are, until no web request has been out for five frames (at most
+        // ten seconds), so that the services' answers have arrived.
+        static void Wait()
+        {
+            var clock = Stopwatch.StartNew();
+            for (int idle = 0; idle < 5 && clock.Elapsed.TotalSeconds < 10;)
+            {
+                Frames(1);
+                Thread.Sleep(10);
+                idle = UnityWebRequest.inFlight > 0 ? 0 : idle + 1;
+            }
+        }
 
         static void Drag(Vector2 from, Vector2 to)
         {
@@ -109,6 +135,9 @@ namespace Host
             if (!go.activeSelf) s.Append(" [inactive]");
             Vector3 p = go.transform.position;
             s.Append(FormattableString.Invariant($" pos=({p.x:0.##}, {p.y:0.##})"));
+            Vector3 scale = go.transform.localScale, angles = go.transform.localEulerAngles;
+            if (scale.x != 1 || scale.y != 1) s.Append(FormattableString.Invariant($" scale=({scale.x:0.##}, {scale.y:0.##})"));
+            if (angles.z != 0) s.Append(FormattableString.Invariant($" rot={angles.z:0.##}"));
             foreach (Component c in go.eComponents)
             {
                 switch (c)
