@@ -4,6 +4,8 @@ using PlayFab.ClientModels;
 
 public class AutoLogin : MonoBehaviour
 {
+    public static string Username;
+
     void Awake()
     {
         LoginWithPlayFabRequest request = new()
@@ -14,6 +16,7 @@ public class AutoLogin : MonoBehaviour
 
         PlayFabClientAPI.LoginWithPlayFab(request, result =>
         {
+            Username = request.Username;
             Debug.Log("Logged in");
         },
         error =>

@@ -79,7 +79,7 @@ public class GameManager : NetworkManager
     public override void OnClientConnect()
     {
         string playfabId = PlayFabSettings.staticPlayer?.PlayFabId;
-        NetworkClient.Send(new CreateCharacterMessage { playfabId = playfabId, username = playfabId });
+        NetworkClient.Send(new CreateCharacterMessage { playfabId = playfabId, username = AutoLogin.Username });
     }
 
     private void OnCreateCharacter(NetworkConnectionToClient conn, CreateCharacterMessage msg)

@@ -2,7 +2,8 @@
  * Shows a character sheet of 3 columns and 4 rows on the SpriteRenderer of its object, row 0 at
  * the top: frames 0-2 face down, 3-5 left, 6-8 right, 9-11 up. PlayAnimation steps through a
  * range of frames in Update and keeps going when it is asked for the range already playing. The
- * sheet comes from the avatar database (SetAvatar) or is given directly (SetAvatarNPC).
+ * sheet comes from the avatar database (SetAvatar) or is given directly (SetAvatarNPC); frame i is
+ * named <sheet name>_i, the avatar's sheet being named by its id.
  */
 using System;
 using UnityEngine;
@@ -89,6 +90,7 @@ public class SpriteChanger : MonoBehaviour
             byte[] imageData = Convert.FromBase64String(avatarData.Data);
             Texture2D tex = new Texture2D(1, 1);
             tex.LoadImage(imageData);
+            tex.name = avatarId;
             SetSheet(tex);
         }));
     }
@@ -116,6 +118,7 @@ public class SpriteChanger : MonoBehaviour
             {
                 Rect rect = new Rect(col * frameWidth, sheet.height - (row + 1) * frameHeight, frameWidth, frameHeight);
                 frames[row * 3 + col] = Sprite.Create(sheet, rect, Vector2.one * 0.5f);
+                frames[row * 3 + col].name = sheet.name + "_" + (row * 3 + col);
             }
         }
         ShowFrame();
