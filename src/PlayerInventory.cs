@@ -90,8 +90,8 @@ public class PlayerInventory : NetworkBehaviour
         if (up) currentSlot++;
         else currentSlot--;
 
-        if (currentSlot < 0) currentSlot = 5;
-        else if (currentSlot > 5) currentSlot = 0;
+        if (currentSlot < 0) currentSlot = 4;
+        else if (currentSlot > 4) currentSlot = 0;
     }
 
     [Server]
@@ -107,8 +107,8 @@ public class PlayerInventory : NetworkBehaviour
 
         if (currentSlot == slot)
         {
-            SetCurrentSlot(-1, itemId);
-            RpcUpdateItemInCurrentSlot(itemId);
+            SetCurrentSlot(-1, slot);
+            RpcUpdateItemInCurrentSlot(currentSlot);
         }
     }
 
