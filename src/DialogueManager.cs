@@ -154,6 +154,11 @@ public class DialogueManager : MonoBehaviour
         }
 
         int start = response.IndexOf('[') + 1;
+        if (start == 0 || response.IndexOf(']') < start)
+        {
+            Debug.Log("wrong output: " + response);
+            return;
+        }
         // Takes the text between the first '[' and the first ']': for "[FOLLOW] TRUE", start is 1
         // and the length 7 - 1 = 6 gives "FOLLOW".
         string sub = response.Substring(start, response.IndexOf(']') - start);
