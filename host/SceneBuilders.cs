@@ -13,6 +13,8 @@ namespace Host
             EngineLoop.RegisterScene("InteliMap", InteliMap);
             EngineLoop.RegisterScene("World", Forest);
             EngineLoop.RegisterScene("Forest", Forest);
+            EngineLoop.RegisterScene("Start", Start);
+            EngineLoop.RegisterScene("Tavern", Tavern);
         }
 
         static GameObject Make(string name, GameObject parent = null)

@@ -99,14 +99,20 @@ namespace Host
             Add<Rigidbody2D>(pet);
             Wire(Add<Animal>(pet));
             EngineLoop.MakeAsset(pet);
-            Wire(Add<HealthBar>(Make("HealthBar", player)));
+            GameObject healthBar = Make("HealthBar", player);
+            Add<HealthBar>(healthBar, ("fill", Make("Fill", healthBar).transform));
             GameObject miniMapCamera = Make("MiniMapCamera");
             Add<Camera>(miniMapCamera);
             EngineLoop.MakeAsset(miniMapCamera);
             Add<SpriteChanger>(player);
             Add<PlayerVitals>(player);
             Add<PlayerController>(player);
-            Add<PlayerInventory>(player);
+            GameObject sword = Make("Sword");
+            Add<SpriteRenderer>(sword).sprite = BlankSprite("sword");
+            Wire(Add<Weapon>(sword));
+            EngineLoop.MakeAsset(sword);
+            Add<PlayerInventory>(player, ("items", new[] { new PlayerInventory.InventoryItem { itemId = 1, prefab = sword } }),
+                ("spawnLocaiton", Make("Hand", player).transform));
             Add<SyncEditing>(player);
             Wire(Add<Player>(player, ("miniMapCameraObject", miniMapCamera), ("petPrefab", pet)));
             foreach (MonoBehaviour c in player.GetComponentsInChildren<MonoBehaviour>()) Wire(c);
