@@ -34,9 +34,13 @@ namespace Host
                 case "mouse": Input.mousePosition = new Vector3(F(w[1]), F(w[2]), 0); Frames(1); return true;
                 case "drag": Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); return true;
                 case "scene": SceneManager.LoadScene(w[1]); Frames(1); return true;
+                case "click" when w.Length == 3 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+                    && float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y):
+                    Press(new Vector3(x, y, 0));
+                    return true;
             }
             // A name may hold spaces where it is the command's last word.
-            string name = w[0] is "type" or "choose" ? w[1] : string.Join(" ", w.Skip(1));
+            string name = w[0] is "type" or "choose" or "slide" ? w[1] : string.Join(" ", w.Skip(1));
             GameObject go = w.Length > 1 ? Find(name) : null;
             if (w[0] == "dump" && w.Length == 1)
             {
@@ -56,11 +60,13 @@ namespace Host
                     if (EventSystem.current) EventSystem.current.currentSelectedGameObject = go;
                     b.onClick.Invoke();
                     break;
+                case "click": Press(go.transform.position); return true;
                 case "type" when go.GetComponent<TMP_InputField>() is TMP_InputField f:
                     f.Type(string.Join(" ", w.Skip(2)));
                     break;
                 case "toggle" when go.GetComponent<Toggle>() is Toggle t: t.isOn = !t.isOn; break;
                 case "choose" when go.GetComponent<TMP_Dropdown>() is TMP_Dropdown d: d.value = int.Parse(w[2]); break;
+                case "slide" when go.GetComponent<Slider>() is Slider sl: sl.value = F(w[2]); break;
                 default: Console.WriteLine("cannot " + w[0] + " " + name); return true;
             }
             Frames(1);
@@ -70,6 +76,19 @@ namespace Host
         public static void Frames(int n)
         {
             for (int i = 0; i < n; i++) EngineLoop.Frame();
+        }
+
+        // Presses and releases the left button with the mouse over a world point of the main camera.
+        static void Press(Vector3 world)
+        {
+            Camera c = Camera.main;
+            float k = 2 * c.orthographicSize / Camera.ScreenHeight;
+            Vector3 p = c.transform.position;
+            Input.mousePosition = new Vector3((world.x - p.x) / k + Camera.ScreenWidth / 2f, (world.y - p.y) / k + Camera.ScreenHeight / 2f, 0);
+            Input.SetMouseButton(0, true);
+            Frames(1);
+            Input.SetMouseButton(0, false);
+            Frames(1);
         }
 
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
@@ -113,7 +132,10 @@ namespace Host
             {
                 switch (c)
                 {
-                    case SpriteRenderer r when r.sprite != null: s.Append(" sprite=").Append(r.sprite.name); break;
+                    case SpriteRenderer r when r.sprite != null:
+                        s.Append(" sprite=").Append(r.sprite.name);
+                        if (!r.color.Equals(Color.white)) s.Append(" color=").Append(r.color);
+                        break;
                     case Image i when i.sprite != null: s.Append(" image=").Append(i.sprite.name); break;
                     case Text t: s.Append(" text=\"").Append(t.text).Append('"'); break;
                     case TMP_Text t: s.Append(" text=\"").Append(t.text).Append('"'); break;

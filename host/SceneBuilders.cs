@@ -65,6 +65,21 @@ namespace Host
             return c;
         }
 
+        // Gives each named field its own new child (under parent, or else under c) named after the field:
+        // the object itself, its transform, or a control of the field's type (a button or toggle with its
+        // image, a slider, a text, …), as a scene lays out separate controls.
+        static T Own<T>(T c, GameObject parent, params string[] fields) where T : Component
+        {
+            foreach (string field in fields)
+            {
+                FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                GameObject child = Make(field, parent ?? c.gameObject);
+                if (typeof(UnityEngine.UI.Selectable).IsAssignableFrom(f.FieldType)) child.AddComponent<UnityEngine.UI.Image>();
+                f.SetValue(c, f.FieldType == typeof(GameObject) ? child : f.FieldType == typeof(Transform) ? child.transform : child.AddComponent(f.FieldType));
+            }
+            return c;
+        }
+
         static Component FindIn(Component c, Type type)
         {
             foreach (Component found in c.GetComponentsInChildren<Component>())

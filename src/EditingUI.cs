@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Mirror;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -168,10 +169,10 @@ public class EditingUI : MonoBehaviour
         areaSelectToolButton.onClick.AddListener(() => { ChangeSelectedTool(EditingTool.AreaSelect, areaSelectToolButton); });
         cloneStampToolButton.onClick.AddListener(() => { ChangeSelectedTool(EditingTool.CloneStampTool, cloneStampToolButton); });
         maskSelectToolButton.onClick.AddListener(() => { ChangeSelectedTool(EditingTool.MaskSelect, maskSelectToolButton); });
-        undoButton.onClick.AddListener(() => { });
-        redoButton.onClick.AddListener(() => { });
-        zoomInButton.onClick.AddListener(() => { });
-        zoomOutButton.onClick.AddListener(() => { });
+        undoButton.onClick.AddListener(() => { NetworkClient.localPlayer.GetComponent<SyncEditing>().DoAction(true); });
+        redoButton.onClick.AddListener(() => { NetworkClient.localPlayer.GetComponent<SyncEditing>().DoAction(false); });
+        zoomInButton.onClick.AddListener(() => { Camera.main.orthographicSize -= 1; });
+        zoomOutButton.onClick.AddListener(() => { Camera.main.orthographicSize += 1; });
         deleteButton.onClick.AddListener(() => { });
         resetButton.onClick.AddListener(() => { });
         searchInput.onValueChanged.AddListener(OnSearchChange);

@@ -586,7 +586,7 @@ public class TilePlacement : IBiome
     {
         string id = "0,0";
         
-        baseGrid[id][x, y] = tileId + 1;
+        baseGrid[id][x, y] = tileId == -1 ? -1 : tileId + 1;
         colliderGrid[id][x, y] = isCollider;
 
         if (tileId == -1)
@@ -1951,7 +1951,7 @@ public class TilePlacement : IBiome
     {
         bool isFree = true;
                     
-        if (!Utils.ObjectExistsIn(props["0,0"], x, y))
+        if (!props["0,0"].Exists(p => Mathf.FloorToInt(p.loc.Item1 / 0.16f) == mapX && Mathf.FloorToInt(p.loc.Item2 / 0.16f) == mapY))
         {
             isFree = false;
         }

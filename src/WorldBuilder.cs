@@ -15,6 +15,7 @@ public class WorldBuilder : MonoBehaviour
     public static WorldBuilder Instance;
     public IBiome CurrentBiome { get; private set; }
     [SerializeField] private PipelineRequester pipeline;
+    [SerializeField] private ProcgenEditor procgenEditor;
     void Awake()
     {
         // Each Awake overwrites the static reference, so the instance awakened last is the one
@@ -48,6 +49,7 @@ public class WorldBuilder : MonoBehaviour
         SetNewBiome(biome);
         pipeline.objectPools = biome.getObjectPools();
         pipeline.Init(biome);
+        if (procgenEditor) procgenEditor.Init((TilePlacement)biome);
         ((TilePlacement)biome).CheckForColliders();
         EditingUI.Instance.InitEditItemObjects();
     }

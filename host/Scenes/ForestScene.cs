@@ -1,5 +1,7 @@
 // The forest scenes (`World`, `Forest`): the network manager, the world builder and its AI
 // pipeline, the data services' clients, the editor, and the player prefab, with blank art.
+using System.Linq;
+using System.Reflection;
 using Mirror;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -47,10 +49,33 @@ namespace Host
             Wire(Add<EditItemObject>(editItem));
             Add<UnityEngine.UI.Button>(editItem);
             EngineLoop.MakeAsset(editItem);
-            Wire(Add<EditingUI>(Make("EditingUI"), ("editItemPrefab", editItem),
-                ("tileSprites", new[] { BlankSprite("grass"), BlankSprite("dirt"), BlankSprite("water") })));
-            Wire(Add<MouseEditor>(Make("MouseEditor")));
-            Wire(Add<ModeSwitcher>(Make("ModeSwitcher")));
+            GameObject playUI = Make("PlayModeUI"), editUI = Make("EditModeUI");
+            var modeSwitcher = Add<ModeSwitcher>(Make("ModeSwitcher"), ("playModeUI", playUI), ("editModeUI", editUI));
+            Add<UnityEngine.UI.Button>(Make("EditModeButton", playUI)).onClick.AddListener(modeSwitcher.SetEditMode);
+            Add<MinimapUI>(Make("MinimapUI", playUI), ("minimumCameraValue", 1f), ("maximumCameraValue", 10f), ("incrementCameraValue", 1f));
+            Own(playUI.GetComponentInChildren<MinimapUI>(), null, "increaseButton", "decreaseButton");
+            GameObject editingUI = Make("EditingUI", editUI);
+            Own(Add<EditingUI>(editingUI, ("editItemPrefab", editItem), ("tileSprites", new[] { BlankSprite("grass"), BlankSprite("dirt"), BlankSprite("water") }),
+                ("categoryButtons", new[] { "Tile", "Tree", "Rock", "custom" }.Select(n => Add<UnityEngine.UI.Button>(Make(n, editingUI))).ToArray())), null,
+                "selectToolButton", "eraserToolButton", "handToolButton", "areaSelectToolButton", "cloneStampToolButton", "maskSelectToolButton",
+                "undoButton", "redoButton", "zoomInButton", "zoomOutButton", "deleteButton", "resetButton", "uploader", "massPlaceButton", "colliderButton",
+                "editItemLocationTiles", "editItemLocationProps", "tileLayer", "layer1", "layer2", "layer3", "layer4", "addColliderToggle");
+            Wire(editingUI.GetComponent<EditingUI>());
+            var tabs = Own(Add<WorldEditTabs>(Make("WorldEditTabs", editUI)), null, "worldSettingTab", "playTab", "createTab", "generatorTab", "objectCollectionTab",
+                "worldSettingPanel", "worldSettingCloseButton", "objectCollectionPanel", "objectCollectionCloseButton", "createCloseButton", "generatorPanel", "generatorCloseButton");
+            var createDialog = Own(Add<ObjectCreateDialog>(Make("ObjectCreateDialog", tabs.gameObject)), null, "tileToggle", "propToggle", "mobToggle", "npcToggle", "selectButton");
+            Set(tabs, "createPanel", createDialog.gameObject);
+            Add<MouseEditor>(Make("MouseEditor"), ("layer1", (LayerMask)(1 << LayerMask.NameToLayer("Layer 1"))));
+            Add<Raycaster>(Make("Raycaster"));
+            GameObject settings = Make("ForestSettings");
+            var procgen = Add<ProcgenEditor>(Make("ProcgenEditor"), ("mainObj", settings));
+            settings.transform.SetParent(procgen.transform, false);
+            settings.SetActive(false);
+            Own(procgen, settings, typeof(ProcgenEditor).GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                .Where(f => f.FieldType == typeof(UnityEngine.UI.Slider) || f.FieldType == typeof(UnityEngine.UI.Text)).Select(f => f.Name).ToArray());
+            Set(Object.FindObjectOfType<WorldBuilder>(), "procgenEditor", procgen);
+            GameObject toast = Make("ToastMessage");
+            Add<ToastMessage>(toast, ("messageText", Add<TMPro.TextMeshProUGUI>(toast)));
         }
 
         // The prefabs and tiles the forest's data names, with blank art.
@@ -79,7 +104,8 @@ namespace Host
             GameObject prop = Make(name);
             prop.tag = name;
             Add<SpriteRenderer>(prop).sprite = BlankSprite(name);
-            Add<BoxCollider2D>(prop);
+            Add<BoxCollider2D>(prop, ("size", new Vector2(0.16f, 0.16f)));
+            Add<BoxCollider2D>(Make("Trigger", prop), ("isTrigger", true), ("size", new Vector2(0.16f, 0.16f)));
             Add<Prop>(prop);
             EngineLoop.MakeAsset(prop);
             return prop;
