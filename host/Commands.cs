@@ -146,6 +146,8 @@ namespace Host
                         s.Append(" tiles=").Append(m.Tiles.Count()).Append(" (")
                             .AppendJoin(", ", m.Tiles.GroupBy(t => t.name).OrderBy(g => g.Key).Select(g => g.Key + " " + g.Count())).Append(')');
                         break;
+                    case Slider sl: s.Append(" value=").Append(sl.value.ToString(CultureInfo.InvariantCulture)); break;
+                    case Camera cam: s.Append(" size=").Append(cam.orthographicSize.ToString(CultureInfo.InvariantCulture)); break;
                     case InteliMapGenerator g: s.Append(" generations=").Append(g.generations); break;
                 }
             }

@@ -39,29 +39,26 @@ public class Raycaster : MonoBehaviour
                     
                     if (hit.collider != null && !isOverUI)
                     {
-                        if (hit.collider != null)
-                        {
-                            GameObject go = hit.collider.gameObject;
-                            if (hit.collider.name == "Trigger")
-                                go = hit.collider.gameObject.transform.parent.gameObject;
+                        GameObject go = hit.collider.gameObject;
+                        if (hit.collider.name == "Trigger")
+                            go = hit.collider.gameObject.transform.parent.gameObject;
 
-                            if (go)
+                        if (go)
+                        {
+                            SpriteRenderer rend = go.GetComponent<SpriteRenderer>();
+                            if (lastRend && lastRend != rend) lastRend.color = Color.white;
+    
+                            if (rend) 
                             {
-                                SpriteRenderer rend = go.GetComponent<SpriteRenderer>();
-                                if (lastRend && lastRend != rend) lastRend.color = Color.white;
-        
-                                if (rend) 
-                                {
-                                    lastRend = rend;
-                                    lastRend.color = MouseEditor.Instance.editorEnabled ? Color.blue : Color.red;
-                                }
+                                lastRend = rend;
+                                lastRend.color = MouseEditor.Instance.editorEnabled ? Color.blue : Color.red;
                             }
                         }
-                        else
-                        {
-                            if (lastRend) lastRend.color = Color.white;
-                            lastRend = null;
-                        }
+                    }
+                    else
+                    {
+                        if (lastRend) lastRend.color = Color.white;
+                        lastRend = null;
                     }
                 }
             }

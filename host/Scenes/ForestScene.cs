@@ -103,7 +103,7 @@ namespace Host
         {
             GameObject prop = Make(name);
             prop.tag = name;
-            Add<SpriteRenderer>(prop).sprite = BlankSprite(name);
+            Add<SpriteRenderer>(prop).sprite = name == "Custom" ? null : BlankSprite(name);
             Add<BoxCollider2D>(prop, ("size", new Vector2(0.16f, 0.16f)));
             Add<BoxCollider2D>(Make("Trigger", prop), ("isTrigger", true), ("size", new Vector2(0.16f, 0.16f)));
             Add<Prop>(prop);
