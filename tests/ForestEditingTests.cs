@@ -66,8 +66,8 @@ namespace Tests
                 ["data"] = PlaceholderPng.DataUrl(32, 32, "stump"), ["mapId"] = "m", ["isInCollection"] = "1", ["width"] = "32", ["height"] = "32", ["name"] = "stump", ["isProp"] = "true",
             })).Result.EnsureSuccessStatusCode();
 
-            string output = Edit("frames 2000\nchoose dropdown 1\ntype searchInput rock\ndump editItemLocationProps\nclick custom\ndump editItemLocationProps\n" +
-                "click handToolButton\nclick selectButton\nclick 2 2\nclick selectToolButton\nclick 3 3\nframes 2000\ndump\n");
+            string output = Edit("wait\nchoose dropdown 1\ntype searchInput rock\ndump editItemLocationProps\nclick custom\ndump editItemLocationProps\n" +
+                "click handToolButton\nclick selectButton\nclick 2 2\nclick selectToolButton\nclick 3 3\nwait\ndump\n");
 
             string[] lists = output.Split("> ").Where(part => part.StartsWith("dump editItemLocationProps")).ToArray();
             Assert.Equal(new[] { "Rock", "BigRock", "GrassRock", "DirtRock" }, ActiveItems(lists[0]));

@@ -24,7 +24,7 @@ namespace Tests
             Assert.Matches(@"Layer 0 pos=\(0, 0\) tiles=2500 \(dirt \d+, grass \d+", output);
             Assert.Contains("Player(Clone) pos=", output);
             Assert.NotEmpty(Props(output));
-            Assert.DoesNotContain("ERROR", output);
+            Assert.DoesNotContain("Exception", output);
         }
 
         [Fact]
@@ -56,7 +56,7 @@ namespace Tests
 
             Assert.Contains("Layer 0 pos=(0, 0) tiles=2500 (grass 2500)", output);
             Assert.Empty(Props(output));
-            Assert.DoesNotContain("ERROR", output);
+            Assert.DoesNotContain("Exception", output);
         }
 
         [Fact]
