@@ -29,8 +29,6 @@ public static class WorldSaveLoadManager
     public static void GetWorldsToLoad(Action<WorldGridModel[]> callback)
     {
         List<WorldGridModel> worldsToLoad = new();
-        string rootPath = GetPathToRootDirectory();
-        string[] filesInPath = Directory.GetFiles(rootPath, "*" + WorldFileFormat);
 
         PlayFabClientAPI.GetTitleData(new GetTitleDataRequest(), (result) =>
         {
@@ -38,7 +36,7 @@ public static class WorldSaveLoadManager
             {
                 MapData rawData = JsonHelper.DeserializeObject<MapData>(item.Value);
                 WorldGridModel gridModel = JsonHelper.DeserializeObject<WorldGridModel>(rawData.data);
-                bool hasAnyItems = gridModel.AmountOfCells > 0;
+                bool hasAnyItems = gridModel.Cells.Count > 0;
                 if (hasAnyItems)
                     worldsToLoad.Add(gridModel);
             }
