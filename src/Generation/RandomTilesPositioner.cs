@@ -45,6 +45,7 @@ namespace Generation
 					_currentTilesData.Add(model);
 					continue;
 				}
+				_currentTilesData[i].PlayerCollider.Set(playerCollider);
 				_currentTilesData[i].SpriteHolder.SetSpriteAddressable(spriteAddressable);
 			}
 

@@ -165,6 +165,7 @@ namespace WorldBuilding
             if (isSpriteEmpty)
             {
                 spriteRenderer.sprite = null;
+                playerPolygonCollider2D.enabled = false;
                 return;
             }
 

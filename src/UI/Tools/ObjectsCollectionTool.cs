@@ -113,6 +113,7 @@ namespace UI.Tools
 
             foreach (var cell in cells)
             {
+                cell.PlayerCollider.Set(cellItem.PlayerCollider);
                 cell.SpriteHolder.SetSpriteAddressable(cellItem.SpriteAddressable);
             }
         }
