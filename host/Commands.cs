@@ -32,6 +32,17 @@ namespace Host
                     Input.SetKey(Key(w[1]), false);
                     return true;
                 case "mouse": Input.mousePosition = new Vector3(F(w[1]), F(w[2]), 0); Frames(1); return true;
+                case "wait":
+                    var clock = System.Diagnostics.Stopwatch.StartNew();
+                    do { Frames(1); System.Threading.Thread.Sleep(16); } while (clock.ElapsedMilliseconds < int.Parse(w[1]));
+                    return true;
+                case "tap":
+                    Input.mousePosition = new Vector3(F(w[1]), F(w[2]), 0);
+                    Input.SetMouseButton(0, true);
+                    Frames(1);
+                    Input.SetMouseButton(0, false);
+                    Frames(1);
+                    return true;
                 case "drag": Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); return true;
                 case "scene": SceneManager.LoadScene(w[1]); Frames(1); return true;
             }
@@ -76,8 +87,13 @@ namespace Host
 
         static KeyCode Key(string s) => Enum.Parse<KeyCode>(s, true);
 
-        static GameObject Find(string name) =>
-            EngineLoop.live.Where(go => go.name == name).OrderBy(go => go.activeInHierarchy ? 0 : 1).FirstOrDefault();
+        // NAME#N is the N-th object of that name (active ones first, then in creation order).
+        static GameObject Find(string name)
+        {
+            int at = name.LastIndexOf('#'), n = 1;
+            if (at > 0 && int.TryParse(name[(at + 1)..], out n)) name = name[..at];
+            return EngineLoop.live.Where(go => go.name == name).OrderBy(go => go.activeInHierarchy ? 0 : 1).Skip(Math.Max(n, 1) - 1).FirstOrDefault();
+        }
 
         static void Drag(Vector2 from, Vector2 to)
         {
@@ -109,11 +125,17 @@ namespace Host
             if (!go.activeSelf) s.Append(" [inactive]");
             Vector3 p = go.transform.position;
             s.Append(FormattableString.Invariant($" pos=({p.x:0.##}, {p.y:0.##})"));
+            if (go.transform.eulerAngles.z != 0) s.Append(FormattableString.Invariant($" rot={go.transform.eulerAngles.z:0.##}"));
+            if (go.transform.localScale.x != 1) s.Append(FormattableString.Invariant($" scale={go.transform.localScale.x:0.##}"));
             foreach (Component c in go.eComponents)
             {
                 switch (c)
                 {
-                    case SpriteRenderer r when r.sprite != null: s.Append(" sprite=").Append(r.sprite.name); break;
+                    case SpriteRenderer r when r.sprite != null:
+                        s.Append(" sprite=").Append(r.sprite.name).Append(r.flipX ? " flipX" : "").Append(r.flipY ? " flipY" : "");
+                        break;
+                    case PolygonCollider2D pc: s.Append(" collider=").Append(pc.enabled ? pc.points.Length + " points" : "off"); break;
+                    case Camera cam: s.Append(FormattableString.Invariant($" size={cam.orthographicSize:0.##}")); break;
                     case Image i when i.sprite != null: s.Append(" image=").Append(i.sprite.name); break;
                     case Text t: s.Append(" text=\"").Append(t.text).Append('"'); break;
                     case TMP_Text t: s.Append(" text=\"").Append(t.text).Append('"'); break;
