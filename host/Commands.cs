@@ -36,6 +36,17 @@ namespace Host
                     return true;
                 case "mouse": Input.mousePosition = new Vector3(F(w[1]), F(w[2]), 0); Frames(1); return true;
                 case "wheel": Input.SetAxis("Mouse ScrollWheel", F(w[1])); Frames(1); Input.SetAxis("Mouse ScrollWheel", 0); return true;
+                case "wait" when w.Length > 1:
+                    var clock = System.Diagnostics.Stopwatch.StartNew();
+                    do { Frames(1); System.Threading.Thread.Sleep(16); } while (clock.ElapsedMilliseconds < int.Parse(w[1]));
+                    return true;
+                case "tap":
+                    Input.mousePosition = new Vector3(F(w[1]), F(w[2]), 0);
+                    Input.SetMouseButton(0, true);
+                    Frames(1);
+                    Input.SetMouseButton(0, false);
+                    Frames(1);
+                    return true;
                 case "wait": Wait(); return true;
                 case "drag": Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); return true;
                 case "scene": SceneManager.LoadScene(w[1]); Frames(1); return true;
@@ -155,16 +166,18 @@ namespace Host
             Vector3 p = go.transform.position;
             s.Append(FormattableString.Invariant($" pos=({p.x:0.##}, {p.y:0.##})"));
             Vector3 scale = go.transform.localScale, angles = go.transform.localEulerAngles;
-            if (scale.x != 1 || scale.y != 1) s.Append(FormattableString.Invariant($" scale=({scale.x:0.##}, {scale.y:0.##})"));
+            if (scale.x != 1 || scale.y != 1)
+                s.Append(scale.x == scale.y ? FormattableString.Invariant($" scale={scale.x:0.##}") : FormattableString.Invariant($" scale=({scale.x:0.##}, {scale.y:0.##})"));
             if (angles.z != 0) s.Append(FormattableString.Invariant($" rot={angles.z:0.##}"));
             foreach (Component c in go.eComponents)
             {
                 switch (c)
                 {
                     case SpriteRenderer r when r.sprite != null:
-                        s.Append(" sprite=").Append(r.sprite.name);
+                        s.Append(" sprite=").Append(r.sprite.name).Append(r.flipX ? " flipX" : "").Append(r.flipY ? " flipY" : "");
                         if (!r.color.Equals(Color.white)) s.Append(" color=").Append(r.color);
                         break;
+                    case PolygonCollider2D pc: s.Append(" collider=").Append(pc.enabled ? pc.points.Length + " points" : "off"); break;
                     case Image i when i.sprite != null: s.Append(" image=").Append(i.sprite.name); break;
                     case Text t: s.Append(" text=\"").Append(t.text).Append('"'); break;
                     case TMP_Text t: s.Append(" text=\"").Append(t.text).Append('"'); break;

@@ -15,6 +15,7 @@ namespace Host
             EngineLoop.RegisterScene("Forest", Forest);
             EngineLoop.RegisterScene("Start", Start);
             EngineLoop.RegisterScene("Tavern", Tavern);
+            EngineLoop.RegisterScene("EmptyWorld", EmptyWorld);
         }
 
         static GameObject Make(string name, GameObject parent = null)

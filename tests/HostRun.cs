@@ -2,6 +2,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -13,6 +14,7 @@ namespace Tests
         public static string Output(string commands, params string[] args)
         {
             TextWriter console = Console.Out;
+            SynchronizationContext context = SynchronizationContext.Current;
             var output = new StringWriter();
             Console.SetOut(output);
             try
@@ -22,6 +24,7 @@ namespace Tests
             finally
             {
                 Console.SetOut(console);
+                SynchronizationContext.SetSynchronizationContext(context);
             }
             return output.ToString();
         }

@@ -133,6 +133,7 @@ public static class ServicesProgram
     static void MapRoutes(WebApplication app, string dataFolder)
     {
         TavernRoutes.Map(app, dataFolder);
+        WorldBuildingRoutes.Map(app, dataFolder);
     }
 
     static string Clean(string s) => Regex.Replace(s ?? "", @"[\d-]", string.Empty);
