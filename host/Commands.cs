@@ -113,13 +113,12 @@ namespace Host
 
         static KeyCode Key(string s) => Enum.Parse<KeyCode>(s, true);
 
-        // NAME#N is the N-th object of that name, in the order they were made.
+        // NAME#N is the N-th object of that name (active ones first, then in creation order).
         static GameObject Find(string name)
         {
-            int at = name.LastIndexOf('#');
-            if (at > 0 && int.TryParse(name.Substring(at + 1), out int n))
-                return EngineLoop.live.Where(go => go.name == name.Substring(0, at)).ElementAtOrDefault(n - 1);
-            return EngineLoop.live.Where(go => go.name == name).OrderBy(go => go.activeInHierarchy ? 0 : 1).FirstOrDefault();
+            int at = name.LastIndexOf('#'), n = 1;
+            if (at > 0 && int.TryParse(name[(at + 1)..], out n)) name = name[..at];
+            return EngineLoop.live.Where(go => go.name == name).OrderBy(go => go.activeInHierarchy ? 0 : 1).Skip(Math.Max(n, 1) - 1).FirstOrDefault();
         }
 
         // Runs frames, a little apart as real frames are, until no web request has been out for five frames (at most

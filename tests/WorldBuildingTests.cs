@@ -12,13 +12,17 @@ namespace Tests
         const string Grid = "dump WorldGridView [40x40]";
         const string PropsOff = "toggle PlacePropsToggle\nclick GenerateWorldButton\n";
 
-        static string Run(string commands) => HostRun.Output(commands + "quit\n", "--scene", "EmptyWorld");
+        // Each run in a process of its own, as the editor's tables keep what a run inserts.
+        static string Run(string commands) =>
+            HostRun.Process(commands + "quit\n", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".json"), "--scene", "EmptyWorld");
 
         // What each run of the command printed.
         static string[] After(string output, string command) =>
             output.Replace("\r", "").Split("\n> ").Where(s => s.StartsWith(command + "\n")).Select(s => s[(command.Length + 1)..]).ToArray();
 
-        static string[] Cells(string dump) => dump.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("WorldCellView(Clone)")).ToArray();
+        // The cells of a grid dump, without the hover tint that follows the cursor.
+        static string[] Cells(string dump) =>
+            dump.Split('\n').Select(l => Regex.Replace(l.Trim(), @" color=RGBA\([^)]*\)", "")).Where(l => l.StartsWith("WorldCellView(Clone)")).ToArray();
 
         static int Count(string text, string pattern) => Regex.Matches(text, pattern).Count;
 
