@@ -1,3 +1,4 @@
+using DungeonProcGen;
 using Mirror;
 using PlayFab;
 using PlayFab.ClientModels;
@@ -39,6 +40,11 @@ public class Player : NetworkBehaviour
         if (isClient)
         {
             CreatePet();
+        }
+
+        if (isLocalPlayer && DungeonMapGenerator.Instance)
+        {
+            DungeonMapGenerator.Instance.StartDungeon(gameObject);
         }
     }
 

@@ -256,7 +256,7 @@ public class SyncEditing : NetworkBehaviour
 
     void HandleSpawnTile(int tileId, int x, int y, bool addCollider)
     {
-        TilePlacement biome = (TilePlacement)WorldBuilder.Instance.CurrentBiome;
+        TilePlacement biome = WorldBuilder.Instance ? (TilePlacement)WorldBuilder.Instance.CurrentBiome : null;
         TileBase tile = SceneBiomeInfo.Instance.get == SceneBiome.Forest
             ? (addCollider ? biome.getTileCollider(tileId) : biome.getTile(tileId))
             : DungeonMapGenerator.Instance.getTestTile;

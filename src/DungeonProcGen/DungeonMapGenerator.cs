@@ -42,6 +42,22 @@ namespace DungeonProcGen
 			gameObject.SetActive(false);
 		}
 
+		// Start the dungeon around the local player: first chunk from the seed, then its neighbours, skin and editor items
+		public void StartDungeon (GameObject player) {
+			gameObject.SetActive(true);
+			this.player = player;
+
+			dungeonArgs.seed = dungeonData.seed + "-0-0";
+			currentDungeon = dungeonGenerator.Generate(dungeonArgs);
+			dungeons.Add(currentDungeon);
+			DrawProps(currentDungeon);
+			DrawMonsters(currentDungeon);
+
+			StartCoroutine(ExtendDungeon());
+			InitDungeonFromSemantic();
+			EditingUI.Instance.InitEditItemObjects();
+		}
+
 		void InitDungeonFromSemantic() {
 			SemanticDB.Instance.GetImage("dungeon", "tile", (obj) => {
 				string true__base64 = obj.image_data;
@@ -457,6 +473,7 @@ namespace DungeonProcGen
 						GameObject monster = Instantiate(monsterSprite, monstersGroup.transform);
 						monster.GetComponent<SpriteRenderer>().sprite = sprite;
 						monster.transform.position = position;
+						dungeon.monsterObjects.Add(monster);
 						monster.layer = LayerMask.NameToLayer("Layer 1");
 
 						Transform[] children = monster.GetComponentsInChildren<Transform>();
