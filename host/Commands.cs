@@ -25,6 +25,7 @@ namespace Host
             {
                 case "quit": return false;
                 case "frames": Frames(int.Parse(w[1])); return true;
+                case "wait": Wait(F(w[1])); return true;
                 case "key": Input.PressKey(Key(w[1])); Frames(1); return true;
                 case "hold":
                     Input.SetKey(Key(w[1]), true);
@@ -72,6 +73,12 @@ namespace Host
             for (int i = 0; i < n; i++) EngineLoop.Frame();
         }
 
+        // Runs frames at the engine's pace for that many seconds of real time, so that web answers arrive.
+        static void Wait(float seconds)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; System.Threading.Thread.Sleep(16)) Frames(1);
+        }
+
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
         static KeyCode Key(string s) => Enum.Parse<KeyCode>(s, true);
@@ -103,6 +110,9 @@ namespace Host
         static T[] Handlers<T>() =>
             EngineLoop.live.Where(go => go.activeInHierarchy).SelectMany(go => go.eComponents.OfType<T>()).ToArray();
 
+        // A tile by its name, or one made at run time by its sprite's size.
+        static string TileName(TileBase t) => t.name != "" ? t.name : t is Tile { sprite: Sprite s } ? $"unnamed {s.texture.width}x{s.texture.height}" : "unnamed";
+
         static void Dump(GameObject go, int depth)
         {
             var s = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
@@ -122,7 +132,7 @@ namespace Host
                     case TMP_Dropdown d when d.options.Count > d.value: s.Append(" choice=\"").Append(d.options[d.value].text).Append('"'); break;
                     case Tilemap m:
                         s.Append(" tiles=").Append(m.Tiles.Count()).Append(" (")
-                            .AppendJoin(", ", m.Tiles.GroupBy(t => t.name).OrderBy(g => g.Key).Select(g => g.Key + " " + g.Count())).Append(')');
+                            .AppendJoin(", ", m.Tiles.GroupBy(TileName).OrderBy(g => g.Key).Select(g => g.Key + " " + g.Count())).Append(')');
                         break;
                     case InteliMapGenerator g: s.Append(" generations=").Append(g.generations); break;
                 }

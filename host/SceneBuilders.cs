@@ -13,6 +13,7 @@ namespace Host
             EngineLoop.RegisterScene("InteliMap", InteliMap);
             EngineLoop.RegisterScene("World", Forest);
             EngineLoop.RegisterScene("Forest", Forest);
+            EngineLoop.RegisterScene("Dungeon", Dungeon);
         }
 
         static GameObject Make(string name, GameObject parent = null)
