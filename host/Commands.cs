@@ -158,6 +158,9 @@ namespace Host
         static T[] Handlers<T>() =>
             EngineLoop.live.Where(go => go.activeInHierarchy).SelectMany(go => go.eComponents.OfType<T>()).ToArray();
 
+        // A tile by its name, or one made at run time by its sprite's size.
+        static string TileName(TileBase t) => t.name != "" ? t.name : t is Tile { sprite: Sprite s } ? $"unnamed {s.texture.width}x{s.texture.height}" : "unnamed";
+
         static void Dump(GameObject go, int depth)
         {
             var s = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
@@ -185,7 +188,7 @@ namespace Host
                     case TMP_Dropdown d when d.options.Count > d.value: s.Append(" choice=\"").Append(d.options[d.value].text).Append('"'); break;
                     case Tilemap m:
                         s.Append(" tiles=").Append(m.Tiles.Count()).Append(" (")
-                            .AppendJoin(", ", m.Tiles.GroupBy(t => t.name).OrderBy(g => g.Key).Select(g => g.Key + " " + g.Count())).Append(')');
+                            .AppendJoin(", ", m.Tiles.GroupBy(TileName).OrderBy(g => g.Key).Select(g => g.Key + " " + g.Count())).Append(')');
                         break;
                     case Slider sl: s.Append(" value=").Append(sl.value.ToString(CultureInfo.InvariantCulture)); break;
                     case Camera cam: s.Append(" size=").Append(cam.orthographicSize.ToString(CultureInfo.InvariantCulture)); break;

@@ -16,6 +16,7 @@ namespace Host
             EngineLoop.RegisterScene("Start", Start);
             EngineLoop.RegisterScene("Tavern", Tavern);
             EngineLoop.RegisterScene("EmptyWorld", EmptyWorld);
+            EngineLoop.RegisterScene("Dungeon", Dungeon);
         }
 
         static GameObject Make(string name, GameObject parent = null)
