@@ -1,6 +1,7 @@
 // Registers the host's scene builders and gives them a small kit to lay out objects and wire their
 // serialized fields as a scene file would.
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -34,7 +35,7 @@ namespace Host
         }
 
         // Fills the serialized fields the scene left empty as a plain scene would: a component of the
-        // field's type on the object or its children, else, for the engine's own types, a new child
+        // field's type on the object (game components also on its children), else, for the engine's own types, a new child
         // named after the field (a blank button, text, panel, …) or a blank sprite; and, as the engine's
         // deserializer does, empty arrays, lists and strings.
         static T Wire<T>(T c) where T : Component
@@ -56,10 +57,10 @@ namespace Host
                         f.SetValue(c, Make(f.Name, c.gameObject));
                     else if (f.FieldType == typeof(Sprite))
                         f.SetValue(c, BlankSprite(f.Name));
-                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && FindIn(c, f.FieldType) is Component found)
-                        f.SetValue(c, found);
                     else if (typeof(Transform).IsAssignableFrom(f.FieldType))
                         f.SetValue(c, Make(f.Name, c.gameObject).transform);
+                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && FindIn(c, f.FieldType, !engineType) is Component found)
+                        f.SetValue(c, found);
                     else if (f.FieldType == typeof(TMPro.TMP_Text))
                         f.SetValue(c, Make(f.Name, c.gameObject).AddComponent<TMPro.TextMeshProUGUI>());
                     else if (typeof(Component).IsAssignableFrom(f.FieldType) && engineType && !f.FieldType.IsAbstract)
@@ -84,9 +85,10 @@ namespace Host
             return c;
         }
 
-        static Component FindIn(Component c, Type type)
+        // The engine's own controls are looked for on the object alone: each such field has a control of its own.
+        static Component FindIn(Component c, Type type, bool inChildren)
         {
-            foreach (Component found in c.GetComponentsInChildren<Component>())
+            foreach (Component found in inChildren ? c.GetComponentsInChildren<Component>() : c.gameObject.GetComponentsInChildren<Component>().Where(x => x.gameObject == c.gameObject))
                 if (type.IsInstanceOfType(found)) return found;
             return null;
         }

@@ -132,7 +132,7 @@ namespace Host
             EngineLoop.MakeAsset(miniMapCamera);
             Add<SpriteChanger>(player);
             Add<PlayerVitals>(player);
-            Add<PlayerController>(player);
+            Add<PlayerController>(player, ("playerCamera", playerCamera.GetComponent<Camera>()));
             GameObject sword = Make("Sword");
             Add<SpriteRenderer>(sword).sprite = BlankSprite("sword");
             Wire(Add<Weapon>(sword));
