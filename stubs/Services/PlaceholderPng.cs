@@ -13,11 +13,17 @@ public static class PlaceholderPng
     public static byte[] Make(int width, int height, string request)
     {
         byte[] rgb = SHA256.HashData(Encoding.UTF8.GetBytes(request ?? ""));
+        return Encode(width, height, (x, y) => new[] { rgb[0], rgb[1], rgb[2], (byte)255 });
+    }
+
+    // A PNG (RGBA, 8 bits, no filter) of the given size with the pixels the function gives.
+    public static byte[] Encode(int width, int height, Func<int, int, byte[]> pixel)
+    {
         var raw = new MemoryStream();
         for (int y = 0; y < height; y++)
         {
             raw.WriteByte(0);
-            for (int x = 0; x < width; x++) raw.Write(new[] { rgb[0], rgb[1], rgb[2], (byte)255 });
+            for (int x = 0; x < width; x++) raw.Write(pixel(x, y));
         }
         var png = new MemoryStream();
         png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });

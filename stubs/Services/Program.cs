@@ -132,6 +132,7 @@ public static class ServicesProgram
     // The routes of the other services, one file each.
     static void MapRoutes(WebApplication app, string dataFolder)
     {
+        AiRoutes.Map(app, dataFolder);
     }
 
     static string Clean(string s) => Regex.Replace(s ?? "", @"[\d-]", string.Empty);
