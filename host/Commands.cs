@@ -25,6 +25,7 @@ namespace Host
             {
                 case "quit": return false;
                 case "frames": Frames(int.Parse(w[1])); return true;
+                case "wait": Wait(); return true;
                 case "key": Input.PressKey(Key(w[1])); Frames(1); return true;
                 case "hold":
                     Input.SetKey(Key(w[1]), true);
@@ -72,6 +73,17 @@ namespace Host
             for (int i = 0; i < n; i++) EngineLoop.Frame();
         }
 
+        // Runs frames until the game's web requests have finished and their answers were handled (at most 30 s).
+        static void Wait()
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int idle = 0; idle < 3 && clock.Elapsed.TotalSeconds < 30; idle = UnityEngine.Networking.UnityWebRequest.ePending > 0 ? 0 : idle + 1)
+            {
+                Frames(1);
+                System.Threading.Thread.Sleep(1);
+            }
+        }
+
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
         static KeyCode Key(string s) => Enum.Parse<KeyCode>(s, true);
@@ -103,6 +115,11 @@ namespace Host
         static T[] Handlers<T>() =>
             EngineLoop.live.Where(go => go.activeInHierarchy).SelectMany(go => go.eComponents.OfType<T>()).ToArray();
 
+        // A sprite's name, or for a sprite made from loaded image data its size and a short hash of the data.
+        static string Label(Sprite sprite) =>
+            !string.IsNullOrEmpty(sprite.name) || sprite.texture?.EncodeToPNG() is not byte[] png ? sprite.name
+                : $"png{sprite.texture.width}x{sprite.texture.height}#{Convert.ToHexString(System.Security.Cryptography.MD5.HashData(png))[..6]}";
+
         static void Dump(GameObject go, int depth)
         {
             var s = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
@@ -113,8 +130,9 @@ namespace Host
             {
                 switch (c)
                 {
-                    case SpriteRenderer r when r.sprite != null: s.Append(" sprite=").Append(r.sprite.name); break;
-                    case Image i when i.sprite != null: s.Append(" image=").Append(i.sprite.name); break;
+                    case SpriteRenderer r when r.sprite != null: s.Append(" sprite=").Append(Label(r.sprite)); break;
+                    case Image i when i.sprite != null: s.Append(" image=").Append(Label(i.sprite)); break;
+                    case BoxCollider2D b: s.Append(FormattableString.Invariant($" box=({b.size.x:0.###}, {b.size.y:0.###})")); break;
                     case Text t: s.Append(" text=\"").Append(t.text).Append('"'); break;
                     case TMP_Text t: s.Append(" text=\"").Append(t.text).Append('"'); break;
                     case TMP_InputField f: s.Append(" input=\"").Append(f.text).Append('"'); break;

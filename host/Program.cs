@@ -23,6 +23,9 @@ namespace Host
             EngineLoop.Install();
             SceneBuilders.Register();
             SceneManager.LoadScene(args[at + 1]);
+            // --set NAME.FIELD=VALUE: the scene data holds another value, set before the scene starts.
+            for (int i = Array.IndexOf(args, "--set"); i >= 0 && i + 1 < args.Length; i = Array.IndexOf(args, "--set", i + 1))
+                SceneBuilders.SetField(args[i + 1]);
             Commands.Frames(1);
             string line;
             while ((line = input.ReadLine()) != null && Commands.Run(line.Trim()))

@@ -1,6 +1,7 @@
 // Registers the host's scene builders and gives them a small kit to lay out objects and wire their
 // serialized fields as a scene file would.
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -83,6 +84,16 @@ namespace Host
                 if (t.GetProperty(field, flags) is PropertyInfo p && p.CanWrite) { p.SetValue(target, value); return; }
             }
             throw new ArgumentException(target.GetType().Name + " has no field " + field);
+        }
+
+        // Sets FIELD of the components of the scene object NAME that have it, from "NAME.FIELD=VALUE".
+        public static void SetField(string setting)
+        {
+            string[] w = setting.Split('.', '=');
+            foreach (GameObject go in EngineLoop.live.Where(g => g.name == w[0]))
+                foreach (Component c in go.eComponents)
+                    if (c.GetType().GetField(w[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is FieldInfo f)
+                        Set(c, w[1], Convert.ChangeType(w[2], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         // A blank placeholder sprite of the given name.

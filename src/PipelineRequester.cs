@@ -83,6 +83,7 @@ public class PipelineRequester : MonoBehaviour
     public static PipelineRequester Instance;
     private void Awake() {
         Instance = this;
+        pipelineInfoData = Resources.Load<PipelineInfoData>("Forest/DefaultPipelineInfoData");
     }
     public List<ObjectPool> objectPools;
 
@@ -95,11 +96,6 @@ public class PipelineRequester : MonoBehaviour
 
     private void Start () { 
         if (!initializeIt) return;
-        
-        #region Load Pipeline
-        pipelineInfoData = Resources.Load<PipelineInfoData>("Forest/DefaultPipelineInfoData");
-        #endregion
-
 
         #region Generate Data
         if (stepByStep) {
@@ -109,16 +105,15 @@ public class PipelineRequester : MonoBehaviour
                 spriteGenerateDialog.nextButton.onClick.AddListener(() => {
                     if (generatingNow) return;
 
-                    if (currentPool < poolsLength) {
-                        while (generatedIs.Contains(currentPool + 1)) {
-                            currentPool++;
-                        }
+                    while (generatedIs.Contains(currentPool + 1)) {
+                        currentPool++;
+                    }
 
+                    if (currentPool + 1 < poolsLength) {
                         currentPool++;
                         spriteGenerateDialog.currentText.text = "Generating: " + objectPools[currentPool].data.name;
                         objectPools[currentPool].GenerateTextures(!String.IsNullOrEmpty(input.text) ? input.text + " " + objectPools[currentPool].data.name : "");
                     }
-                    currentPool++;
                 });
 
                 for (int i = 0; i < objectPools.Count; i++) {
@@ -289,7 +284,7 @@ public class PipelineRequester : MonoBehaviour
         string[] b64Strings = new string[input.Length];
         for (int i = 0; i < input.Length; i++) {
             UnityWebRequest web = new UnityWebRequest(url, "POST");
-            string _toSend = "{\"input\":{\"guidance_scale\":" + guidance_scale + ",\"input\":\"" + input[i] + "\",\"prompts\":\"" + prompts + "\",\"split\":\"" + split + "\",\"strength\":" + strength + ",\"req_type\":\"" + req_type + "\",\"width\":" + wH[i].Item2 + ",\"height\":" + wH[i].Item1 + ",\"seed\":" + UnityEngine.Random.Range(1, 1000) + "}}";
+            string _toSend = "{\"input\":{\"guidance_scale\":" + guidance_scale + ",\"input\":\"" + input[i] + "\",\"prompts\":\"" + prompts + "\",\"split\":\"" + split + "\",\"strength\":" + strength + ",\"req_type\":\"" + req_type + "\",\"width\":" + wH[i].Item1 + ",\"height\":" + wH[i].Item2 + ",\"seed\":" + UnityEngine.Random.Range(1, 1000) + "}}";
 
             byte[] jsonToSend = new System.Text.UTF8Encoding().GetBytes(_toSend);
             web.uploadHandler = new UploadHandlerRaw(jsonToSend);

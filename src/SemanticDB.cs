@@ -110,6 +110,8 @@ public class SemanticDB : MonoBehaviour
             else
             {
                 Debug.LogError("Error: " + request.error);
+                textures.Add(null);
+                b64Strings.Add(string.Empty);
             }
         }
 

@@ -298,7 +298,7 @@ public class SpriteGenerateDialog : MonoBehaviour
 
     public void ShowGeneratedPrompt(string inputText, string text)
     {
-        inputText = promptInput.text + " " + Regex.Replace(_spriteName, @"\d", string.Empty).Trim();
+        inputText = promptInput.text + " " + Regex.Replace(inputText, @"\d", string.Empty).Trim();
         secondaryInputText.text = inputText;
         outputText.text = text;
     }

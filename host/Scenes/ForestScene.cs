@@ -32,9 +32,7 @@ namespace Host
             string[] types = { "tree", "grass", "rock", "big_rock", "bush", "dead_tree", "mashroom", "grass_rock", "lilies", "dirt_rock", "tall_grass", "flower" };
             Add<SemanticDB>(Make("SemanticDB"), ("forestObjects", types), ("dungeonObjects", new[] { "tile", "chair", "gold", "shield", "sword" }));
 
-            GameObject dialogObject = Make("SpriteGenerateDialog");
-            var dialog = Wire(Add<SpriteGenerateDialog>(dialogObject));
-            dialogObject.SetActive(false);
+            var dialog = SpriteGenerateDialog(types);
             GameObject poolButton = Make("PoolButton");
             Add<UnityEngine.UI.Button>(poolButton);
             Add<UnityEngine.UI.Text>(poolButton);
@@ -47,10 +45,62 @@ namespace Host
             Wire(Add<EditItemObject>(editItem));
             Add<UnityEngine.UI.Button>(editItem);
             EngineLoop.MakeAsset(editItem);
-            Wire(Add<EditingUI>(Make("EditingUI"), ("editItemPrefab", editItem),
+            Wire(Add<EditingUI>(Make("EditingUI"), ("editItemPrefab", editItem), ("colliderEditor", ColliderEditor()),
                 ("tileSprites", new[] { BlankSprite("grass"), BlankSprite("dirt"), BlankSprite("water") })));
             Wire(Add<MouseEditor>(Make("MouseEditor")));
-            Wire(Add<ModeSwitcher>(Make("ModeSwitcher")));
+            GameObject playModeUI = Make("PlayModeUI");
+            var modeSwitcher = Wire(Add<ModeSwitcher>(Make("ModeSwitcher"), ("playModeUI", playModeUI)));
+            Child<UnityEngine.UI.Button>(playModeUI, "EditButton").onClick.AddListener(modeSwitcher.SetEditMode);
+            GameObject raycaster = Make("Raycaster");
+            Add<Raycaster>(raycaster);
+            Add<TargetUpdater>(raycaster);
+            GameObject targetPanel = Make("TargetPanel", Make("TargetUpdaterUI"));
+            Add<TargetUpdaterUI>(targetPanel.transform.parent.gameObject, ("mainPanel", targetPanel), ("yesButton", Child<UnityEngine.UI.Button>(targetPanel, "YesButton")),
+                ("noButton", Child<UnityEngine.UI.Button>(targetPanel, "NoButton")), ("targetText", Child<UnityEngine.UI.Text>(targetPanel, "TargetText")));
+            GameObject toast = Make("ToastMessage");
+            Add<ToastMessage>(toast, ("messageText", Add<TMPro.TextMeshProUGUI>(toast)));
+        }
+
+        static T Child<T>(GameObject parent, string name) where T : Component => Add<T>(Make(name, parent));
+
+        // The AI sprite dialog with its controls, and one input image per pool type, named as the
+        // pipeline data names them.
+        static SpriteGenerateDialog SpriteGenerateDialog(string[] types)
+        {
+            GameObject d = Make("SpriteGenerateDialog");
+            var models = Child<TMPro.TMP_Dropdown>(d, "ModelDropdown");
+            foreach (string model in new[] { "Elneno Model", "Colour Changer", "Tile (Replace)" }) models.options.Add(new TMPro.TMP_Dropdown.OptionData(model));
+            var inputs = new InputImageObj[types.Length];
+            for (int i = 0; i < types.Length; i++)
+                inputs[i] = new InputImageObj { Name = forestProps[i], Type = types[i], InputImage = BlankSprite(types[i]), URL = "https://cdn.example/attachments/" + types[i] + "_0.png" };
+            var dialog = Wire(Add<SpriteGenerateDialog>(d, ("backButton", Child<UnityEngine.UI.Button>(d, "BackButton")), ("nextButton", Child<UnityEngine.UI.Button>(d, "NextButton")),
+                ("currentText", Child<UnityEngine.UI.Text>(d, "CurrentText")), ("buttonLocation", Make("PoolButtons", d).transform),
+                ("promptInput", Child<TMPro.TMP_InputField>(d, "PromptInput")), ("multiSelectToggle", Child<UnityEngine.UI.Toggle>(d, "MultiSelectToggle")),
+                ("aiUrlDropdown", models), ("ShowGeneratedPromptToggle", Child<UnityEngine.UI.Toggle>(d, "ShowPromptToggle")),
+                ("inputImage", Child<UnityEngine.UI.Image>(d, "InputImage")), ("outputImage", Child<UnityEngine.UI.Image>(d, "OutputImage")),
+                ("inputImagesDropdown", Child<TMPro.TMP_Dropdown>(d, "InputImagesDropdown")), ("generateButton", Child<UnityEngine.UI.Button>(d, "GenerateButton")),
+                ("secondaryInputText", Child<TMPro.TextMeshProUGUI>(d, "SecondaryInputText")), ("outputText", Child<TMPro.TextMeshProUGUI>(d, "OutputText")),
+                ("undoButton", Child<UnityEngine.UI.Button>(d, "UndoButton")), ("redoButton", Child<UnityEngine.UI.Button>(d, "RedoButton")),
+                ("generateDescriptionButton", Child<UnityEngine.UI.Button>(d, "DescriptionButton")), ("inputImages", inputs)));
+            dialog.aiENableToggle = Child<UnityEngine.UI.Toggle>(d, "AIToggle");
+            dialog.aiENableToggle.isOn = true;
+            return dialog;
+        }
+
+        // The collider editor panel: the sprite with its collider box where a drag resizes it, the
+        // name field, and its save, close and delete buttons.
+        static ColliderEditor ColliderEditor()
+        {
+            GameObject panel = Make("ColliderPanel", Make("ColliderEditor"));
+            GameObject box = Make("ColliderImage", panel);
+            box.transform.position = new Vector3(1700, 200, 0);
+            var editor = Add<ColliderEditor>(panel.transform.parent.gameObject, ("mainPanel", panel), ("spriteImg", Add<UnityEngine.UI.Image>(box)),
+                ("imgCollider", Add<BoxCollider2D>(box)), ("colliderVisualizer", Child<RectTransform>(panel, "ColliderVisualizer")),
+                ("nameInputField", Child<TMPro.TMP_InputField>(panel, "NameInput")), ("deleteButton", Child<UnityEngine.UI.Button>(panel, "DeleteButton")));
+            Child<UnityEngine.UI.Button>(panel, "SaveButton").onClick.AddListener(editor.Save);
+            Child<UnityEngine.UI.Button>(panel, "CloseButton").onClick.AddListener(editor.Close);
+            panel.SetActive(false);
+            return editor;
         }
 
         // The prefabs and tiles the forest's data names, with blank art.
@@ -79,7 +129,7 @@ namespace Host
             GameObject prop = Make(name);
             prop.tag = name;
             Add<SpriteRenderer>(prop).sprite = BlankSprite(name);
-            Add<BoxCollider2D>(prop);
+            Add<BoxCollider2D>(prop).size = new Vector2(0.16f, 0.16f);
             Add<Prop>(prop);
             EngineLoop.MakeAsset(prop);
             return prop;

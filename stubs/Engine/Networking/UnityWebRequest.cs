@@ -48,6 +48,8 @@ namespace UnityEngine.Networking
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
         static readonly HttpClient client = new HttpClient();
+        // Requests sent and not yet finished (the host waits for them).
+        internal static int ePending;
         readonly string url;
         readonly Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
@@ -76,7 +78,8 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation();
-            Task.Run(async () => { await Run(); op.done = true; });
+            System.Threading.Interlocked.Increment(ref ePending);
+            Task.Run(async () => { await Run(); op.done = true; System.Threading.Interlocked.Decrement(ref ePending); });
             return op;
         }
 
