@@ -32,7 +32,13 @@ namespace Host
                     Frames(int.Parse(w[2]));
                     Input.SetKey(Key(w[1]), false);
                     return true;
-                case "mouse": Input.mousePosition = new Vector3(F(w[1]), F(w[2]), 0); Frames(1); return true;
+                case "mouse" when w.Length == 3: Input.mousePosition = new Vector3(F(w[1]), F(w[2]), 0); Frames(1); return true;
+                case "click" when w.Length == 1: // the left button, where the mouse is
+                    Input.SetMouseButton(0, true);
+                    Frames(1);
+                    Input.SetMouseButton(0, false);
+                    Frames(1);
+                    return true;
                 case "drag": Drag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); return true;
                 case "scene": SceneManager.LoadScene(w[1]); Frames(1); return true;
             }
@@ -52,6 +58,11 @@ namespace Host
             switch (w[0])
             {
                 case "dump": Dump(go, 0); return true;
+                case "mouse": // onto the object NAME, where the main camera shows it
+                    Vector3 o = Camera.main.ScreenToWorldPoint(Vector3.zero), u = Camera.main.ScreenToWorldPoint(Vector3.one) - o, p = go.transform.position;
+                    Input.mousePosition = new Vector3((p.x - o.x) / u.x, (p.y - o.y) / u.y, 0);
+                    Console.WriteLine(FormattableString.Invariant($"mouse at {Input.mousePosition.x:0.#} {Input.mousePosition.y:0.#} over {name} at ({p.x:0.##}, {p.y:0.##})"));
+                    break;
                 case "click" when go.GetComponent<Button>() is Button b:
                     if (!b.interactable || !go.activeInHierarchy) { Console.WriteLine(name + " is not interactable"); break; }
                     if (EventSystem.current) EventSystem.current.currentSelectedGameObject = go;
@@ -77,7 +88,7 @@ namespace Host
         static void Wait()
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
-            for (int idle = 0; idle < 3 && clock.Elapsed.TotalSeconds < 30; idle = UnityEngine.Networking.UnityWebRequest.ePending > 0 ? 0 : idle + 1)
+            for (int idle = 0; idle < 10 && clock.Elapsed.TotalSeconds < 30; idle = UnityEngine.Networking.UnityWebRequest.ePending > 0 ? 0 : idle + 1)
             {
                 Frames(1);
                 System.Threading.Thread.Sleep(1);

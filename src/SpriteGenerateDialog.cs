@@ -73,9 +73,9 @@ public class SpriteGenerateDialog : MonoBehaviour
         generateButton.onClick.AddListener(() =>
         {
             if (_generating) return;
-            if (_lastRend || !multiSelectToggle.isOn)
+            if (_lastRend)
                 DoTargetGenerate();
-            else
+            else if (multiSelectToggle.isOn)
                 doGenerate();
         });
         undoButton.onClick.AddListener(
@@ -159,7 +159,7 @@ public class SpriteGenerateDialog : MonoBehaviour
     {
         InputImageObj input = getInputData();
         if (input == null) return;
-        _generating = true;
+        _generating = aiIsEnabled();
         PipelineRequester.LoadImageCallback loadImageCallback = (TextureObject[] textures, string[] b64Strings) =>
         {
             _generating = false;
@@ -350,7 +350,6 @@ public class SpriteGenerateDialog : MonoBehaviour
             string tag = _spriteName;
             _spriteName = Regex.Replace(_spriteName, @"\d", string.Empty).Trim();
             _actions.Push(new AIActions(_spriteName, tag, _lastRend.sprite));
-            rend.sprite = sprite;
 
             outputImage.sprite = sprite;
             TilePlacement tilePlacement = (TilePlacement)WorldBuilder.Instance.CurrentBiome;
@@ -377,7 +376,6 @@ public class SpriteGenerateDialog : MonoBehaviour
         TilePlacement tilePlacement = (TilePlacement)WorldBuilder.Instance.CurrentBiome;
         for (int i = 0; i < rends.Count; i++)
         {
-            rends[i].sprite = sprite;
             tilePlacement.SetCustomSpriteId(rends[i].gameObject.GetCleanName(), rends[i].transform.position.x, rends[i].transform.position.y, spriteId.id);
             aiData.Add(new AIData(rends[i].transform.position.x, rends[i].transform.position.y));
         }

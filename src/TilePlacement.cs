@@ -1190,6 +1190,9 @@ public class TilePlacement : IBiome
 
     private List<Vector3Int> SpawnBushes(List<Vector3Int> props, List<Vector3Int> trees, int startX, int startY, string _id)
     {
+        if (trees.Count == 0)
+            return props;
+
         for (int i = 0; i < data.forest.Size; i++)
         {
             for (int j = 0; j < data.forest.Size; j++)

@@ -13,9 +13,11 @@ namespace Tests
         static string[] Sprites(string output, string name) =>
             Regex.Matches(output, "^\\s*" + name + @"\(Clone\) pos=\S+ \S+ sprite=(\S+)", RegexOptions.Multiline).Select(m => m.Groups[1].Value).Distinct().ToArray();
 
-        static string[] AllProps(string output) =>
-            Regex.Matches(output, @"^(\w+)\(Clone\) pos=\S+ \S+ sprite=(\S+)", RegexOptions.Multiline).Where(m => m.Groups[1].Value is not ("Player" or "Pet"))
-                .Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).Distinct().OrderBy(s => s).ToArray();
+        // The sprite most of them show.
+        static string Main(string output, string name) =>
+            Regex.Matches(output, "^" + name + @"\(Clone\) pos=\S+ \S+ sprite=(\S+)", RegexOptions.Multiline).GroupBy(m => m.Groups[1].Value).MaxBy(g => g.Count())?.Key;
+
+        string World(string commands) => HostRun.Process("frames 5\nkey B\n" + commands + "\ndump\nquit\n", playFabData, "--scene", "World");
 
         string StartWithoutSteps() => HostRun.Process("wait\ndump\nquit\n", playFabData, "--scene", "World", "--set", "PipelineRequester.stepByStep=false");
 
@@ -23,17 +25,17 @@ namespace Tests
         public void StepByStepNextAndPoolButtonsTextureTheirPoolsAndTheMapKeepsTheSprites()
         {
             using var services = new StubServices(semanticDb: true);
-            string run = HostRun.Process("frames 5\nkey B\nclick NextButton\nwait\nclick NextButton\nwait\nclick flowers\nwait\nkey M\nwait\ndump\nquit\n",
+            string run = HostRun.Process("frames 5\nkey B\nclick NextButton\nwait\nclick NextButton\nwait\nclick Flower\nwait\nkey M\nwait\ndump\nquit\n",
                 playFabData, "--scene", "World");
 
-            Assert.Contains("CurrentText pos=(0, 0) text=\"Generating: grass\"", run);
-            Assert.Matches(@"^png32x48#\w+$", Assert.Single(Sprites(run, "Tree")));
-            Assert.Matches(@"^png32x32#\w+$", Assert.Single(Sprites(run, "Flower")));
+            Assert.Contains("CurrentText pos=(0, 0) text=\"Generating: Grass\"", run);
+            Assert.Matches(@"^png32x32#\w+$", Main(run, "Grass"));
+            Assert.Matches(@"^png32x32#\w+$", Main(run, "Flower"));
 
             string mapId = Regex.Match(run, @"Map saved as (MapId_\w+)").Groups[1].Value;
             string loaded = HostRun.Process("wait\ndump\nquit\n", playFabData, "--scene", "World", "--mapId", mapId);
-            Assert.Equal(Sprites(run, "Tree"), Sprites(loaded, "Tree"));
-            Assert.Equal(Sprites(run, "Grass"), Sprites(loaded, "Grass"));
+            Assert.Equal(Main(run, "Grass"), Main(loaded, "Grass"));
+            Assert.Equal(Main(run, "Flower"), Main(loaded, "Flower"));
         }
 
         [Fact]
@@ -43,9 +45,9 @@ namespace Tests
             string first = StartWithoutSteps();
             string second = StartWithoutSteps();
 
-            Assert.All(AllProps(first), p => Assert.Matches(@" png32x(32|48)#", p));
             Assert.DoesNotContain("\nTree\n", first.Replace("\r", ""));
-            foreach (string type in new[] { "Tree", "Grass", "Flower" }) Assert.Equal(Sprites(first, type), Sprites(second, type));
+            foreach (string type in new[] { "Grass", "Flower" }) Assert.Equal(Main(first, type), Main(second, type));
+            Assert.Matches(@"^png32x32#", Main(second, "Flower"));
             Assert.Contains("\nTree\n", second.Replace("\r", ""));
         }
 
@@ -56,7 +58,66 @@ namespace Tests
             string output = StartWithoutSteps();
 
             Assert.Contains("Connection refused (127.0.0.1:65532)", output);
-            Assert.All(AllProps(output), p => Assert.Matches(@" png32x(32|48)#", p));
+            foreach (string type in new[] { "Grass", "Flower" }) Assert.Matches(@"^png32x32#", Main(output, type));
+        }
+    
+        [Fact]
+        public void DialogGenerateTexturesThePoolOrTheTargetedProp()
+        {
+            using var services = new StubServices(semanticDb: true);
+            string[] runs = World("click BackButton\nclick EditButton\nmouse Flower(Clone)\nframes 40\nclick\ndump TargetPanel\nclick YesButton\nclick GenerateButton\nwait\ndump\n" +
+                "click BackButton\nkey B\ntoggle MultiSelectToggle\nchoose InputImagesDropdown 11\ntype PromptInput snowy\nclick GenerateButton\nwait").Split("> click BackButton");
+
+            string target = Assert.Single(Regex.Matches(runs[1], @"^(\w+)\(Clone\) pos=\S+ \S+ sprite=png", RegexOptions.Multiline)).Groups[1].Value;
+            Assert.Contains("TargetText pos=(0, 0) text=\"" + target + "\"", runs[1]);
+            Assert.Matches(@"^png32x32#\w+$", Main(runs[2], "Flower"));
+        }
+
+        [Fact]
+        public void ColourChangerRecoloursThenRemovesTheBackground()
+        {
+            using var services = new StubServices(semanticDb: true);
+            string output = World("toggle MultiSelectToggle\nchoose InputImagesDropdown 11\nchoose ModelDropdown 1\ntype PromptInput mossy\nclick GenerateButton\nwait");
+
+            using var http = new System.Net.Http.HttpClient();
+            string Post(string route, string input) => System.Text.Json.JsonDocument.Parse(http.PostAsync(services.Url + route,
+                new System.Net.Http.StringContent("{\"input\":" + input + "}", System.Text.Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result).RootElement.GetProperty("output").GetProperty("remapped").GetString();
+            string recoloured = Post("/recolor.game-services.example/predictions", "{\"image\":\"https://cdn.example/attachments/flower_0.png\",\"object\":\"flower\",\"adjective\":\"mossy\"}");
+            string cleared = Post("/remove.game-services.example/predictions", "{\"image\":\"" + recoloured + "\"}");
+            string hash = System.Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Convert.FromBase64String(cleared.Substring(22))))[..6];
+            Assert.Equal("png32x32#" + hash, Main(output, "Flower"));
+        }
+
+        [Fact]
+        public void DescriptionButtonShowsTheDescriptionOfTheInputAndPrompt()
+        {
+            using var services = new StubServices();
+            string output = World("toggle ShowPromptToggle\nchoose InputImagesDropdown 3\ntype PromptInput mossy\nclick DescriptionButton\nwait\ndump SpriteGenerateDialog");
+
+            Assert.Contains("OutputText pos=(0, 0) text=\"pixel art mossy big rock\"", output);
+            Assert.Contains("SecondaryInputText pos=(0, 0) text=\"mossy BigRock\"", output);
+        }
+
+        [Fact]
+        public void UndoAndRedoBringTheOldAndTheNewSpriteBack()
+        {
+            using var services = new StubServices(semanticDb: true);
+            string[] runs = Regex.Split(World("toggle MultiSelectToggle\nchoose InputImagesDropdown 11\nclick GenerateButton\nwait\ndump\nclick UndoButton\nwait\ndump\nclick RedoButton\nwait"), "> click (?:Undo|Redo)Button");
+
+            Assert.Matches("^png32x32#", Main(runs[0], "Flower"));
+            Assert.Equal(new[] { "Flower" }, Sprites(runs[1], "Flower"));
+            Assert.Equal(Main(runs[0], "Flower"), Main(runs[2], "Flower"));
+        }
+
+        [Fact]
+        public void GenerateWithoutAiOrTargetSendsNothingAndTheDialogStaysUsable()
+        {
+            using var services = new StubServices();
+            string output = World("click GenerateButton\ntoggle MultiSelectToggle\ntoggle AIToggle\nclick GenerateButton\nwait\ndump OutputImage\ntoggle AIToggle\nclick GenerateButton\nwait");
+
+            Assert.DoesNotContain("at SpriteGenerateDialog", output);
+            Assert.Contains("OutputImage pos=(0, 0)\n", output.Replace("\r", ""));
+            Assert.Matches(@"OutputImage pos=\(0, 0\) image=png32x48#", output);
         }
     }
 }

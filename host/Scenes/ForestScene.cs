@@ -11,6 +11,8 @@ namespace Host
     {
         static readonly string[] forestProps =
             { "Tree", "Grass", "Rock", "BigRock", "Bush", "DeadTree", "Mashroom", "GrassRock", "Lilies", "DirtRock", "TallGrass", "Flower" };
+        static readonly string[] forestTypes =
+            { "tree", "grass", "rock", "big_rock", "bush", "dead_tree", "mashroom", "grass_rock", "lilies", "dirt_rock", "tall_grass", "flower" };
 
         static void Forest()
         {
@@ -29,10 +31,9 @@ namespace Host
             Add<SceneSLSystem>(Make("SceneSLSystem"));
             Add<AIDB>(Make("AIDB"));
             Add<ColliderDB>(Make("ColliderDB"));
-            string[] types = { "tree", "grass", "rock", "big_rock", "bush", "dead_tree", "mashroom", "grass_rock", "lilies", "dirt_rock", "tall_grass", "flower" };
-            Add<SemanticDB>(Make("SemanticDB"), ("forestObjects", types), ("dungeonObjects", new[] { "tile", "chair", "gold", "shield", "sword" }));
+            Add<SemanticDB>(Make("SemanticDB"), ("forestObjects", forestTypes), ("dungeonObjects", new[] { "tile", "chair", "gold", "shield", "sword" }));
 
-            var dialog = SpriteGenerateDialog(types);
+            var dialog = SpriteGenerateDialog(forestTypes);
             GameObject poolButton = Make("PoolButton");
             Add<UnityEngine.UI.Button>(poolButton);
             Add<UnityEngine.UI.Text>(poolButton);
@@ -109,8 +110,8 @@ namespace Host
             if (Resources.Load("Forest/Tilemap") != null) return;
             EngineLoop.Deferred(() =>
             {
-                foreach (string name in forestProps) Resources.Register("Forest/Props/" + name, Prop(name));
-                Resources.Register("Forest/Props/Custom", Prop("Custom"));
+                for (int i = 0; i < forestProps.Length; i++) Resources.Register("Forest/Props/" + forestProps[i], Prop(forestProps[i], forestTypes[i]));
+                Resources.Register("Forest/Props/Custom", Prop("Custom", "Custom"));
                 GameObject tilemap = Make("Tilemap");
                 Add<Tilemap>(tilemap);
                 Add<TilemapRenderer>(tilemap);
@@ -124,10 +125,10 @@ namespace Host
             });
         }
 
-        static GameObject Prop(string name)
+        static GameObject Prop(string name, string type)
         {
             GameObject prop = Make(name);
-            prop.tag = name;
+            prop.tag = type;
             Add<SpriteRenderer>(prop).sprite = BlankSprite(name);
             Add<BoxCollider2D>(prop).size = new Vector2(0.16f, 0.16f);
             Add<Prop>(prop);
