@@ -58,6 +58,9 @@ public class ColliderDB : MonoBehaviour {
                 {
                     colliders.Add(colliderData);
                 }
+                // A world generated before the collider arrived takes it now.
+                if (WorldBuilder.Instance && WorldBuilder.Instance.CurrentBiome is TilePlacement forest)
+                    forest.CheckForColliders();
             }
         }
     }

@@ -119,7 +119,7 @@ public class ColliderEditor : MonoBehaviour
 
     IEnumerator DeleteCollider (Action<bool> callback) 
     {
-        string baseUrl = ConstantVars.useCors ? ConstantVars.CORS_URL + ConstantVars.AI_DB_URL : ConstantVars.AI_DB_URL;
+        string baseUrl = ConstantVars.useCors ? ConstantVars.CORS_URL + ConstantVars.COLLIDER_DB_URL : ConstantVars.COLLIDER_DB_URL;
         string url = baseUrl + "collider?id=" + colliderId;
 
         UnityWebRequest request = UnityWebRequest.Delete(url);

@@ -119,5 +119,29 @@ namespace Tests
             Assert.Contains("OutputImage pos=(0, 0)\n", output.Replace("\r", ""));
             Assert.Matches(@"OutputImage pos=\(0, 0\) image=png32x48#", output);
         }
+    
+        [Fact]
+        public void ColliderEditorSavesSizeAndNameThatLaterRunsApplyAndDeletesACustomSprite()
+        {
+            using var services = new StubServices();
+            const string openFlower = "click EditButton\nchoose dropdown 1\ntype searchInput Flower\nclick selectButton\nclick ColliderButton\nwait\n";
+            string first = World("toggle MultiSelectToggle\nchoose InputImagesDropdown 11\nclick GenerateButton\nwait\n" + openFlower +
+                "type NameInput Daisy\ndrag 1700 200 1790 260\nclick SaveButton\nwait");
+            string box = Regex.Match(first, @"ColliderImage pos=\S+ \S+ image=\S+ (box=\S+ \S+)").Groups[1].Value;
+            Assert.NotEqual("box=(0.16, 0.16)", box);
+            Assert.All(Regex.Matches(first, @"^Flower\(Clone\) pos=.*", RegexOptions.Multiline), m => Assert.EndsWith(box, m.Value));
+
+            string second = HostRun.Process("wait\ndump\n" + openFlower + "dump ColliderPanel\nquit\n", playFabData, "--scene", "World");
+            Assert.All(Regex.Matches(second, @"^Flower\(Clone\) pos=.*", RegexOptions.Multiline), m => Assert.EndsWith(box, m.Value));
+            Assert.Contains("NameInput pos=(0, 0) input=\"Daisy\"", second);
+            Assert.Contains("ColliderImage pos=(1700, 200) image=Flower " + box, second);
+
+            string third = HostRun.Process("wait\nclick EditButton\nchoose dropdown 1\ntype searchInput 1\nclick selectButton\nclick ColliderButton\nwait\nclick SaveButton\nwait\nclick DeleteButton\nwait\ndump ColliderEditor\nquit\n",
+                playFabData, "--scene", "World");
+            Assert.Contains("ColliderPanel [inactive]", third);
+            using var http = new System.Net.Http.HttpClient();
+            Assert.Equal("[]", http.GetStringAsync(services.Url + "/spritesheet-database.game-services.example/sprite_ids").Result);
+            Assert.Equal("[{\"id\":\"11,0\"}]", http.GetStringAsync(services.Url + "/colliders.game-services.example/collider_ids").Result);
+        }
     }
 }

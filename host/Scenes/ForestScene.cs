@@ -46,7 +46,9 @@ namespace Host
             Wire(Add<EditItemObject>(editItem));
             Add<UnityEngine.UI.Button>(editItem);
             EngineLoop.MakeAsset(editItem);
-            Wire(Add<EditingUI>(Make("EditingUI"), ("editItemPrefab", editItem), ("colliderEditor", ColliderEditor()),
+            GameObject editingUI = Make("EditingUI");
+            Wire(Add<EditingUI>(editingUI, ("editItemPrefab", editItem), ("colliderEditor", ColliderEditor()), ("colliderButton", Add<UnityEngine.UI.Button>(Make("ColliderButton"))),
+                ("editItemLocationTiles", Make("TileItems", editingUI).transform), ("editItemLocationProps", Make("PropItems", editingUI).transform),
                 ("tileSprites", new[] { BlankSprite("grass"), BlankSprite("dirt"), BlankSprite("water") })));
             Wire(Add<MouseEditor>(Make("MouseEditor")));
             GameObject playModeUI = Make("PlayModeUI");
