@@ -65,7 +65,7 @@ namespace Tests
         public void DialogGenerateTexturesThePoolOrTheTargetedProp()
         {
             using var services = new StubServices(semanticDb: true);
-            string[] runs = World("click BackButton\nclick EditButton\nmouse Flower(Clone)\nframes 40\nclick\ndump TargetPanel\nclick YesButton\nclick GenerateButton\nwait\ndump\n" +
+            string[] runs = World("click BackButton\nclick EditModeButton\nclick Flower(Clone)\nframes 40\nclick Flower(Clone)\ndump TargetPanel\nclick YesButton\nclick GenerateButton\nwait\ndump\n" +
                 "click BackButton\nkey B\ntoggle MultiSelectToggle\nchoose InputImagesDropdown 11\ntype PromptInput snowy\nclick GenerateButton\nwait").Split("> click BackButton");
 
             string target = Assert.Single(Regex.Matches(runs[1], @"^(\w+)\(Clone\) pos=\S+ \S+ sprite=png", RegexOptions.Multiline)).Groups[1].Value;
@@ -124,7 +124,7 @@ namespace Tests
         public void ColliderEditorSavesSizeAndNameThatLaterRunsApplyAndDeletesACustomSprite()
         {
             using var services = new StubServices();
-            const string openFlower = "click EditButton\nchoose dropdown 1\ntype searchInput Flower\nclick selectButton\nclick ColliderButton\nwait\n";
+            const string openFlower = "click EditModeButton\nchoose dropdown 1\ntype searchInput Flower\nclick selectButton\nclick colliderButton\nwait\n";
             string first = World("toggle MultiSelectToggle\nchoose InputImagesDropdown 11\nclick GenerateButton\nwait\n" + openFlower +
                 "type NameInput Daisy\ndrag 1700 200 1790 260\nclick SaveButton\nwait");
             string box = Regex.Match(first, @"ColliderImage pos=\S+ \S+ image=\S+ (box=\S+ \S+)").Groups[1].Value;
@@ -136,7 +136,7 @@ namespace Tests
             Assert.Contains("NameInput pos=(0, 0) input=\"Daisy\"", second);
             Assert.Contains("ColliderImage pos=(1700, 200) image=Flower " + box, second);
 
-            string third = HostRun.Process("wait\nclick EditButton\nchoose dropdown 1\ntype searchInput 1\nclick selectButton\nclick ColliderButton\nwait\nclick SaveButton\nwait\nclick DeleteButton\nwait\ndump ColliderEditor\nquit\n",
+            string third = HostRun.Process("wait\nclick EditModeButton\nchoose dropdown 1\ntype searchInput 1\nclick selectButton\nclick colliderButton\nwait\nclick SaveButton\nwait\nclick DeleteButton\nwait\ndump ColliderEditor\nquit\n",
                 playFabData, "--scene", "World");
             Assert.Contains("ColliderPanel [inactive]", third);
             using var http = new System.Net.Http.HttpClient();

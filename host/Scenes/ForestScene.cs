@@ -1,5 +1,7 @@
 // The forest scenes (`World`, `Forest`): the network manager, the world builder and its AI
 // pipeline, the data services' clients, the editor, and the player prefab, with blank art.
+using System.Linq;
+using System.Reflection;
 using Mirror;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -46,20 +48,35 @@ namespace Host
             Wire(Add<EditItemObject>(editItem));
             Add<UnityEngine.UI.Button>(editItem);
             EngineLoop.MakeAsset(editItem);
-            GameObject editingUI = Make("EditingUI");
-            Wire(Add<EditingUI>(editingUI, ("editItemPrefab", editItem), ("colliderEditor", ColliderEditor()), ("colliderButton", Add<UnityEngine.UI.Button>(Make("ColliderButton"))),
-                ("editItemLocationTiles", Make("TileItems", editingUI).transform), ("editItemLocationProps", Make("PropItems", editingUI).transform),
-                ("tileSprites", new[] { BlankSprite("grass"), BlankSprite("dirt"), BlankSprite("water") })));
-            Wire(Add<MouseEditor>(Make("MouseEditor")));
-            GameObject playModeUI = Make("PlayModeUI");
-            var modeSwitcher = Wire(Add<ModeSwitcher>(Make("ModeSwitcher"), ("playModeUI", playModeUI)));
-            Child<UnityEngine.UI.Button>(playModeUI, "EditButton").onClick.AddListener(modeSwitcher.SetEditMode);
-            GameObject raycaster = Make("Raycaster");
-            Add<Raycaster>(raycaster);
-            Add<TargetUpdater>(raycaster);
+            GameObject playUI = Make("PlayModeUI"), editUI = Make("EditModeUI");
+            var modeSwitcher = Add<ModeSwitcher>(Make("ModeSwitcher"), ("playModeUI", playUI), ("editModeUI", editUI));
+            Add<UnityEngine.UI.Button>(Make("EditModeButton", playUI)).onClick.AddListener(modeSwitcher.SetEditMode);
+            Add<MinimapUI>(Make("MinimapUI", playUI), ("minimumCameraValue", 1f), ("maximumCameraValue", 10f), ("incrementCameraValue", 1f));
+            Own(playUI.GetComponentInChildren<MinimapUI>(), null, "increaseButton", "decreaseButton");
+            GameObject editingUI = Make("EditingUI", editUI);
+            Own(Add<EditingUI>(editingUI, ("editItemPrefab", editItem), ("colliderEditor", ColliderEditor()), ("tileSprites", new[] { BlankSprite("grass"), BlankSprite("dirt"), BlankSprite("water") }),
+                ("categoryButtons", new[] { "Tile", "tree", "rock", "custom" }.Select(n => Add<UnityEngine.UI.Button>(Make(n, editingUI))).ToArray())), null,
+                "selectToolButton", "eraserToolButton", "handToolButton", "areaSelectToolButton", "cloneStampToolButton", "maskSelectToolButton",
+                "undoButton", "redoButton", "zoomInButton", "zoomOutButton", "deleteButton", "resetButton", "uploader", "massPlaceButton", "colliderButton",
+                "editItemLocationTiles", "editItemLocationProps", "tileLayer", "layer1", "layer2", "layer3", "layer4", "addColliderToggle");
+            Wire(editingUI.GetComponent<EditingUI>());
+            var tabs = Own(Add<WorldEditTabs>(Make("WorldEditTabs", editUI)), null, "worldSettingTab", "playTab", "createTab", "generatorTab", "objectCollectionTab",
+                "worldSettingPanel", "worldSettingCloseButton", "objectCollectionPanel", "objectCollectionCloseButton", "createCloseButton", "generatorPanel", "generatorCloseButton");
+            var createDialog = Own(Add<ObjectCreateDialog>(Make("ObjectCreateDialog", tabs.gameObject)), null, "tileToggle", "propToggle", "mobToggle", "npcToggle", "selectButton");
+            Set(tabs, "createPanel", createDialog.gameObject);
+            Add<MouseEditor>(Make("MouseEditor"), ("layer1", (LayerMask)(1 << LayerMask.NameToLayer("Layer 1"))));
+            Add<Raycaster>(Make("Raycaster"));
+            Add<TargetUpdater>(Make("TargetUpdater"));
             GameObject targetPanel = Make("TargetPanel", Make("TargetUpdaterUI"));
             Add<TargetUpdaterUI>(targetPanel.transform.parent.gameObject, ("mainPanel", targetPanel), ("yesButton", Child<UnityEngine.UI.Button>(targetPanel, "YesButton")),
                 ("noButton", Child<UnityEngine.UI.Button>(targetPanel, "NoButton")), ("targetText", Child<UnityEngine.UI.Text>(targetPanel, "TargetText")));
+            GameObject settings = Make("ForestSettings");
+            var procgen = Add<ProcgenEditor>(Make("ProcgenEditor"), ("mainObj", settings));
+            settings.transform.SetParent(procgen.transform, false);
+            settings.SetActive(false);
+            Own(procgen, settings, typeof(ProcgenEditor).GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                .Where(f => f.FieldType == typeof(UnityEngine.UI.Slider) || f.FieldType == typeof(UnityEngine.UI.Text)).Select(f => f.Name).ToArray());
+            Set(Object.FindObjectOfType<WorldBuilder>(), "procgenEditor", procgen);
             GameObject toast = Make("ToastMessage");
             Add<ToastMessage>(toast, ("messageText", Add<TMPro.TextMeshProUGUI>(toast)));
         }
@@ -131,8 +148,9 @@ namespace Host
         {
             GameObject prop = Make(name);
             prop.tag = type;
-            Add<SpriteRenderer>(prop).sprite = BlankSprite(name);
-            Add<BoxCollider2D>(prop).size = new Vector2(0.16f, 0.16f);
+            Add<SpriteRenderer>(prop).sprite = name == "Custom" ? null : BlankSprite(name);
+            Add<BoxCollider2D>(prop, ("size", new Vector2(0.16f, 0.16f)));
+            Add<BoxCollider2D>(Make("Trigger", prop), ("isTrigger", true), ("size", new Vector2(0.16f, 0.16f)));
             Add<Prop>(prop);
             EngineLoop.MakeAsset(prop);
             return prop;
@@ -152,14 +170,20 @@ namespace Host
             Add<Rigidbody2D>(pet);
             Wire(Add<Animal>(pet));
             EngineLoop.MakeAsset(pet);
-            Wire(Add<HealthBar>(Make("HealthBar", player)));
+            GameObject healthBar = Make("HealthBar", player);
+            Add<HealthBar>(healthBar, ("fill", Make("Fill", healthBar).transform));
             GameObject miniMapCamera = Make("MiniMapCamera");
             Add<Camera>(miniMapCamera);
             EngineLoop.MakeAsset(miniMapCamera);
             Add<SpriteChanger>(player);
             Add<PlayerVitals>(player);
             Add<PlayerController>(player);
-            Add<PlayerInventory>(player);
+            GameObject sword = Make("Sword");
+            Add<SpriteRenderer>(sword).sprite = BlankSprite("sword");
+            Wire(Add<Weapon>(sword));
+            EngineLoop.MakeAsset(sword);
+            Add<PlayerInventory>(player, ("items", new[] { new PlayerInventory.InventoryItem { itemId = 1, prefab = sword } }),
+                ("spawnLocaiton", Make("Hand", player).transform));
             Add<SyncEditing>(player);
             Wire(Add<Player>(player, ("miniMapCameraObject", miniMapCamera), ("petPrefab", pet)));
             foreach (MonoBehaviour c in player.GetComponentsInChildren<MonoBehaviour>()) Wire(c);

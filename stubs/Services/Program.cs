@@ -133,6 +133,8 @@ public static class ServicesProgram
     static void MapRoutes(WebApplication app, string dataFolder)
     {
         AiRoutes.Map(app, dataFolder);
+        TavernRoutes.Map(app, dataFolder);
+        WorldBuildingRoutes.Map(app, dataFolder);
     }
 
     static string Clean(string s) => Regex.Replace(s ?? "", @"[\d-]", string.Empty);

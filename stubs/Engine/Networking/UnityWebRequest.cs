@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -48,8 +49,6 @@ namespace UnityEngine.Networking
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
         static readonly HttpClient client = new HttpClient();
-        // Requests sent and not yet finished (the host waits for them).
-        internal static int ePending;
         readonly string url;
         readonly Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
@@ -75,11 +74,14 @@ namespace UnityEngine.Networking
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
 
+        // Requests sent and not yet answered; the host waits for them.
+        internal static int inFlight;
+
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation();
-            System.Threading.Interlocked.Increment(ref ePending);
-            Task.Run(async () => { await Run(); op.done = true; System.Threading.Interlocked.Decrement(ref ePending); });
+            Interlocked.Increment(ref inFlight);
+            Task.Run(async () => { await Run(); op.done = true; Interlocked.Decrement(ref inFlight); });
             return op;
         }
 
