@@ -73,7 +73,7 @@ namespace Tests
             Assert.Equal(new[] { "Rock", "BigRock", "GrassRock", "DirtRock" }, ActiveItems(lists[0]));
             Assert.Matches("^png", Assert.Single(ActiveItems(lists[1])));
             Assert.Empty(Lines(output, "Custom(Clone) pos=(2, 2)"));
-            Assert.Contains("Custom(Clone) pos=(3, 3) sprite=", Lines(output, "Custom(Clone) pos=(3, 3)"));
+            Assert.Matches(@"^Custom\(Clone\) pos=\(3, 3\) sprite=png", Assert.Single(Lines(output, "Custom(Clone) pos=(3, 3)")));
         }
 
         [Fact]

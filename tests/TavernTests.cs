@@ -50,7 +50,7 @@ namespace Tests
 
             string[] player = Lines(output, "Player(Clone)");
             Assert.Matches(@"pos=\(2, 0\) sprite=1_[678] box=\S+ \S+$", player[0]);
-            Assert.Matches(@"pos=\(2, 0.47\) sprite=1_9$", player[1]);
+            Assert.Matches(@"pos=\(2, 0.47\) sprite=1_9 box=\S+ \S+$", player[1]);
             Assert.Matches(@"pos=\(7, 0.47\) sprite=1_[678] box=\S+ \S+$", player[2]);
             Assert.Contains("usernameText pos=(7, 0.47) text=\"demo_user\"", output);
             Assert.Matches(@"Pet\(Clone\) pos=\([1-7]\.", output);
