@@ -17,7 +17,8 @@ namespace Tests
         static string Main(string output, string name) =>
             Regex.Matches(output, "^" + name + @"\(Clone\) pos=\S+ \S+ sprite=(\S+)", RegexOptions.Multiline).GroupBy(m => m.Groups[1].Value).MaxBy(g => g.Count())?.Key;
 
-        string World(string commands) => HostRun.Process("frames 5\nkey B\n" + commands + "\ndump\nquit\n", playFabData, "--scene", "World");
+        // Answers may start further requests a few frames later (sprite store, synced edit), so each wait is doubled.
+        string World(string commands) => HostRun.Process("frames 5\nkey B\n" + commands.Replace("wait", "wait\nframes 30\nwait") + "\ndump\nquit\n", playFabData, "--scene", "World");
 
         string StartWithoutSteps() => HostRun.Process("wait\ndump\nquit\n", playFabData, "--scene", "World", "--set", "PipelineRequester.stepByStep=false");
 
