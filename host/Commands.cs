@@ -161,6 +161,11 @@ namespace Host
         // A tile by its name, or one made at run time by its sprite's size.
         static string TileName(TileBase t) => t.name != "" ? t.name : t is Tile { sprite: Sprite s } ? $"unnamed {s.texture.width}x{s.texture.height}" : "unnamed";
 
+        // A sprite's name, or for a sprite made from loaded image data its size and a short hash of the data.
+        static string Label(Sprite sprite) =>
+            !string.IsNullOrEmpty(sprite.name) || sprite.texture?.EncodeToPNG() is not byte[] png ? sprite.name
+                : $"png{sprite.texture.width}x{sprite.texture.height}#{Convert.ToHexString(System.Security.Cryptography.MD5.HashData(png))[..6]}";
+
         static void Dump(GameObject go, int depth)
         {
             var s = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
@@ -176,11 +181,12 @@ namespace Host
                 switch (c)
                 {
                     case SpriteRenderer r when r.sprite != null:
-                        s.Append(" sprite=").Append(r.sprite.name).Append(r.flipX ? " flipX" : "").Append(r.flipY ? " flipY" : "");
+                        s.Append(" sprite=").Append(Label(r.sprite)).Append(r.flipX ? " flipX" : "").Append(r.flipY ? " flipY" : "");
                         if (!r.color.Equals(Color.white)) s.Append(" color=").Append(r.color);
                         break;
                     case PolygonCollider2D pc: s.Append(" collider=").Append(pc.enabled ? pc.points.Length + " points" : "off"); break;
-                    case Image i when i.sprite != null: s.Append(" image=").Append(i.sprite.name); break;
+                    case Image i when i.sprite != null: s.Append(" image=").Append(Label(i.sprite)); break;
+                    case BoxCollider2D b: s.Append(FormattableString.Invariant($" box=({b.size.x:0.###}, {b.size.y:0.###})")); break;
                     case Text t: s.Append(" text=\"").Append(t.text).Append('"'); break;
                     case TMP_Text t: s.Append(" text=\"").Append(t.text).Append('"'); break;
                     case TMP_InputField f: s.Append(" input=\"").Append(f.text).Append('"'); break;

@@ -16,7 +16,7 @@ namespace Tests
             HostRun.Process("frames 5\nclick EditModeButton\n" + commands + "quit\n", playFabData,
                 new[] { "--scene", "World" }.Concat(args.Length > 0 ? args : new[] { "--empty", "true" }).ToArray());
 
-        static string[] Lines(string output, string start) => output.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith(start)).ToArray();
+        static string[] Lines(string output, string start) => output.Split('\n').Select(l => Regex.Replace(l.Trim(), @" box=\(.*?\)", "")).Where(l => l.StartsWith(start)).ToArray();
 
         [Fact]
         public void EditModeStopsAndGreysThePlayerUntilPlayMode()
@@ -35,7 +35,7 @@ namespace Tests
         {
             string saved = Edit("click selectToolButton\ntype searchInput water\nclick selectButton\nclick 0.08 0.08\n" +
                 "toggle addColliderToggle\nclick 0.24 0.08\nclick eraserToolButton\nclick 0.4 0.08\n" +
-                "click Tree\nclick selectButton\nclick selectToolButton\nclick 1 1\ntoggle addColliderToggle\nclick 2 2\n" +
+                "click tree\nclick selectButton\nclick selectToolButton\nclick 1 1\ntoggle addColliderToggle\nclick 2 2\n" +
                 "dump\nclick eraserToolButton\nclick 2 2\nkey M\nframes 5\n");
             string mapId = Regex.Match(saved, @"Map saved as (MapId_\w+)").Groups[1].Value;
             Assert.Contains("Tree(Clone) pos=(2, 2)", saved);
@@ -49,7 +49,7 @@ namespace Tests
         [Fact]
         public void MassPlacingPutsThePropOnFreeCellsOnlyAndTheTileEverywhere()
         {
-            string output = Edit("click selectToolButton\nclick Tree\nclick selectButton\nclick 1.01 1.01\nclick massPlaceButton\n" +
+            string output = Edit("click selectToolButton\nclick tree\nclick selectButton\nclick 1.01 1.01\nclick massPlaceButton\n" +
                 "click Tile\ntype searchInput dirt\nclick selectButton\nclick massPlaceButton\ndump\n");
 
             Assert.Contains("Layer 0 pos=(0, 0) tiles=2500 (dirt 2500)", output);
@@ -71,9 +71,9 @@ namespace Tests
 
             string[] lists = output.Split("> ").Where(part => part.StartsWith("dump editItemLocationProps")).ToArray();
             Assert.Equal(new[] { "Rock", "BigRock", "GrassRock", "DirtRock" }, ActiveItems(lists[0]));
-            Assert.Equal(new[] { "" }, ActiveItems(lists[1]));
+            Assert.Matches("^png", Assert.Single(ActiveItems(lists[1])));
             Assert.Empty(Lines(output, "Custom(Clone) pos=(2, 2)"));
-            Assert.Contains("Custom(Clone) pos=(3, 3) sprite=", Lines(output, "Custom(Clone) pos=(3, 3)"));
+            Assert.Matches(@"^Custom\(Clone\) pos=\(3, 3\) sprite=png", Assert.Single(Lines(output, "Custom(Clone) pos=(3, 3)")));
         }
 
         [Fact]
@@ -99,7 +99,7 @@ namespace Tests
         public void HarmlessMistakesChangeNothing()
         {
             string output = Edit("click massPlaceButton\nclick selectToolButton\ntype searchInput water\nclick selectButton\nclick 20 20\nclick -1 3\nclick 8.01 1\n" +
-                "click eraserToolButton\nclick 1 1\nclick 1 1\nclick Tree\nclick 2 2\ndump\n");
+                "click eraserToolButton\nclick 1 1\nclick 1 1\nclick tree\nclick 2 2\ndump\n");
 
             Assert.Contains("Layer 0 pos=(0, 0) tiles=2499 (grass 2499)", output);
             Assert.DoesNotContain("Exception", output);
@@ -108,7 +108,7 @@ namespace Tests
         [Fact]
         public void AHoveredPropIsTintedOnlyWhileUnderTheCursor()
         {
-            string output = Edit("click selectToolButton\nclick Tree\nclick selectButton\nclick 1 1\nclick eraserToolButton\n" +
+            string output = Edit("click selectToolButton\nclick tree\nclick selectButton\nclick 1 1\nclick eraserToolButton\n" +
                 "mouse 636 216\nframes 40\ndump\nmouse 1900 1000\nframes 40\ndump\n");
 
             Assert.Equal(new[] { "Tree(Clone) pos=(1, 1) sprite=Tree color=RGBA(0.000, 0.000, 1.000, 1.000)", "Tree(Clone) pos=(1, 1) sprite=Tree" },

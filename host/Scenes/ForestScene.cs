@@ -13,6 +13,8 @@ namespace Host
     {
         static readonly string[] forestProps =
             { "Tree", "Grass", "Rock", "BigRock", "Bush", "DeadTree", "Mashroom", "GrassRock", "Lilies", "DirtRock", "TallGrass", "Flower" };
+        static readonly string[] forestTypes =
+            { "tree", "grass", "rock", "big_rock", "bush", "dead_tree", "mashroom", "grass_rock", "lilies", "dirt_rock", "tall_grass", "flower" };
 
         static void Forest()
         {
@@ -31,12 +33,9 @@ namespace Host
             Add<SceneSLSystem>(Make("SceneSLSystem"));
             Add<AIDB>(Make("AIDB"));
             Add<ColliderDB>(Make("ColliderDB"));
-            string[] types = { "tree", "grass", "rock", "big_rock", "bush", "dead_tree", "mashroom", "grass_rock", "lilies", "dirt_rock", "tall_grass", "flower" };
-            Add<SemanticDB>(Make("SemanticDB"), ("forestObjects", types), ("dungeonObjects", new[] { "tile", "chair", "gold", "shield", "sword" }));
+            Add<SemanticDB>(Make("SemanticDB"), ("forestObjects", forestTypes), ("dungeonObjects", new[] { "tile", "chair", "gold", "shield", "sword" }));
 
-            GameObject dialogObject = Make("SpriteGenerateDialog");
-            var dialog = Wire(Add<SpriteGenerateDialog>(dialogObject));
-            dialogObject.SetActive(false);
+            var dialog = SpriteGenerateDialog(forestTypes);
             GameObject poolButton = Make("PoolButton");
             Add<UnityEngine.UI.Button>(poolButton);
             Add<UnityEngine.UI.Text>(poolButton);
@@ -55,8 +54,8 @@ namespace Host
             Add<MinimapUI>(Make("MinimapUI", playUI), ("minimumCameraValue", 1f), ("maximumCameraValue", 10f), ("incrementCameraValue", 1f));
             Own(playUI.GetComponentInChildren<MinimapUI>(), null, "increaseButton", "decreaseButton");
             GameObject editingUI = Make("EditingUI", editUI);
-            Own(Add<EditingUI>(editingUI, ("editItemPrefab", editItem), ("tileSprites", new[] { BlankSprite("grass"), BlankSprite("dirt"), BlankSprite("water") }),
-                ("categoryButtons", new[] { "Tile", "Tree", "Rock", "custom" }.Select(n => Add<UnityEngine.UI.Button>(Make(n, editingUI))).ToArray())), null,
+            Own(Add<EditingUI>(editingUI, ("editItemPrefab", editItem), ("colliderEditor", ColliderEditor()), ("tileSprites", new[] { BlankSprite("grass"), BlankSprite("dirt"), BlankSprite("water") }),
+                ("categoryButtons", new[] { "Tile", "tree", "rock", "custom" }.Select(n => Add<UnityEngine.UI.Button>(Make(n, editingUI))).ToArray())), null,
                 "selectToolButton", "eraserToolButton", "handToolButton", "areaSelectToolButton", "cloneStampToolButton", "maskSelectToolButton",
                 "undoButton", "redoButton", "zoomInButton", "zoomOutButton", "deleteButton", "resetButton", "uploader", "massPlaceButton", "colliderButton",
                 "editItemLocationTiles", "editItemLocationProps", "tileLayer", "layer1", "layer2", "layer3", "layer4", "addColliderToggle");
@@ -67,6 +66,10 @@ namespace Host
             Set(tabs, "createPanel", createDialog.gameObject);
             Add<MouseEditor>(Make("MouseEditor"), ("layer1", (LayerMask)(1 << LayerMask.NameToLayer("Layer 1"))));
             Add<Raycaster>(Make("Raycaster"));
+            Add<TargetUpdater>(Make("TargetUpdater"));
+            GameObject targetPanel = Make("TargetPanel", Make("TargetUpdaterUI"));
+            Add<TargetUpdaterUI>(targetPanel.transform.parent.gameObject, ("mainPanel", targetPanel), ("yesButton", Child<UnityEngine.UI.Button>(targetPanel, "YesButton")),
+                ("noButton", Child<UnityEngine.UI.Button>(targetPanel, "NoButton")), ("targetText", Child<UnityEngine.UI.Text>(targetPanel, "TargetText")));
             GameObject settings = Make("ForestSettings");
             var procgen = Add<ProcgenEditor>(Make("ProcgenEditor"), ("mainObj", settings));
             settings.transform.SetParent(procgen.transform, false);
@@ -78,14 +81,56 @@ namespace Host
             Add<ToastMessage>(toast, ("messageText", Add<TMPro.TextMeshProUGUI>(toast)));
         }
 
+        static T Child<T>(GameObject parent, string name) where T : Component => Add<T>(Make(name, parent));
+
+        // The AI sprite dialog with its controls, and one input image per pool type, named as the
+        // pipeline data names them.
+        static SpriteGenerateDialog SpriteGenerateDialog(string[] types)
+        {
+            GameObject d = Make("SpriteGenerateDialog");
+            var models = Child<TMPro.TMP_Dropdown>(d, "ModelDropdown");
+            foreach (string model in new[] { "Elneno Model", "Colour Changer", "Tile (Replace)" }) models.options.Add(new TMPro.TMP_Dropdown.OptionData(model));
+            var inputs = new InputImageObj[types.Length];
+            for (int i = 0; i < types.Length; i++)
+                inputs[i] = new InputImageObj { Name = forestProps[i], Type = types[i], InputImage = BlankSprite(types[i]), URL = "https://cdn.example/attachments/" + types[i] + "_0.png" };
+            var dialog = Wire(Add<SpriteGenerateDialog>(d, ("backButton", Child<UnityEngine.UI.Button>(d, "BackButton")), ("nextButton", Child<UnityEngine.UI.Button>(d, "NextButton")),
+                ("currentText", Child<UnityEngine.UI.Text>(d, "CurrentText")), ("buttonLocation", Make("PoolButtons", d).transform),
+                ("promptInput", Child<TMPro.TMP_InputField>(d, "PromptInput")), ("multiSelectToggle", Child<UnityEngine.UI.Toggle>(d, "MultiSelectToggle")),
+                ("aiUrlDropdown", models), ("ShowGeneratedPromptToggle", Child<UnityEngine.UI.Toggle>(d, "ShowPromptToggle")),
+                ("inputImage", Child<UnityEngine.UI.Image>(d, "InputImage")), ("outputImage", Child<UnityEngine.UI.Image>(d, "OutputImage")),
+                ("inputImagesDropdown", Child<TMPro.TMP_Dropdown>(d, "InputImagesDropdown")), ("generateButton", Child<UnityEngine.UI.Button>(d, "GenerateButton")),
+                ("secondaryInputText", Child<TMPro.TextMeshProUGUI>(d, "SecondaryInputText")), ("outputText", Child<TMPro.TextMeshProUGUI>(d, "OutputText")),
+                ("undoButton", Child<UnityEngine.UI.Button>(d, "UndoButton")), ("redoButton", Child<UnityEngine.UI.Button>(d, "RedoButton")),
+                ("generateDescriptionButton", Child<UnityEngine.UI.Button>(d, "DescriptionButton")), ("inputImages", inputs)));
+            dialog.aiENableToggle = Child<UnityEngine.UI.Toggle>(d, "AIToggle");
+            dialog.aiENableToggle.isOn = true;
+            return dialog;
+        }
+
+        // The collider editor panel: the sprite with its collider box where a drag resizes it, the
+        // name field, and its save, close and delete buttons.
+        static ColliderEditor ColliderEditor()
+        {
+            GameObject panel = Make("ColliderPanel", Make("ColliderEditor"));
+            GameObject box = Make("ColliderImage", panel);
+            box.transform.position = new Vector3(1700, 200, 0);
+            var editor = Add<ColliderEditor>(panel.transform.parent.gameObject, ("mainPanel", panel), ("spriteImg", Add<UnityEngine.UI.Image>(box)),
+                ("imgCollider", Add<BoxCollider2D>(box)), ("colliderVisualizer", Child<RectTransform>(panel, "ColliderVisualizer")),
+                ("nameInputField", Child<TMPro.TMP_InputField>(panel, "NameInput")), ("deleteButton", Child<UnityEngine.UI.Button>(panel, "DeleteButton")));
+            Child<UnityEngine.UI.Button>(panel, "SaveButton").onClick.AddListener(editor.Save);
+            Child<UnityEngine.UI.Button>(panel, "CloseButton").onClick.AddListener(editor.Close);
+            panel.SetActive(false);
+            return editor;
+        }
+
         // The prefabs and tiles the forest's data names, with blank art.
         static void RegisterForestAssets()
         {
             if (Resources.Load("Forest/Tilemap") != null) return;
             EngineLoop.Deferred(() =>
             {
-                foreach (string name in forestProps) Resources.Register("Forest/Props/" + name, Prop(name));
-                Resources.Register("Forest/Props/Custom", Prop("Custom"));
+                for (int i = 0; i < forestProps.Length; i++) Resources.Register("Forest/Props/" + forestProps[i], Prop(forestProps[i], forestTypes[i]));
+                Resources.Register("Forest/Props/Custom", Prop("Custom", "Custom"));
                 GameObject tilemap = Make("Tilemap");
                 Add<Tilemap>(tilemap);
                 Add<TilemapRenderer>(tilemap);
@@ -99,10 +144,10 @@ namespace Host
             });
         }
 
-        static GameObject Prop(string name)
+        static GameObject Prop(string name, string type)
         {
             GameObject prop = Make(name);
-            prop.tag = name;
+            prop.tag = type;
             Add<SpriteRenderer>(prop).sprite = name == "Custom" ? null : BlankSprite(name);
             Add<BoxCollider2D>(prop, ("size", new Vector2(0.16f, 0.16f)));
             Add<BoxCollider2D>(Make("Trigger", prop), ("isTrigger", true), ("size", new Vector2(0.16f, 0.16f)));
