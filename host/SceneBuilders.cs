@@ -27,6 +27,16 @@ namespace Host
             return go;
         }
 
+        // The scene's main camera, orthographic, at the given position.
+        static GameObject MainCamera(Vector3 position, float size)
+        {
+            GameObject camera = Make("Main Camera");
+            camera.tag = "MainCamera";
+            camera.transform.position = position;
+            Add<Camera>(camera).orthographicSize = size;
+            return camera;
+        }
+
         static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
         {
             T c = go.GetComponent<T>() ?? go.AddComponent<T>();

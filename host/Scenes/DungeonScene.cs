@@ -17,10 +17,7 @@ namespace Host
         {
             Add<GameManager>(Make("GameManager"), ("playerPrefab", PlayerPrefab()));
             Add<EventSystem>(Make("EventSystem"));
-            GameObject camera = Make("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(3.2f, -3.2f, -10);
-            Add<Camera>(camera).orthographicSize = 5;
+            MainCamera(new Vector3(3.2f, -3.2f, -10), 5);
 
             Add<SceneBiomeInfo>(Make("SceneBiomeInfo"));
             Add<AIDB>(Make("AIDB"));

@@ -23,10 +23,7 @@ namespace Host
     {
         static void EmptyWorld()
         {
-            GameObject camera = Make("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0, 0, -10);
-            Add<Camera>(camera).orthographicSize = 10;
+            MainCamera(new Vector3(0, 0, -10), 10);
             Add<EventSystem>(Make("EventSystem"));
             Add<AutoLogin>(Make("AutoLogin"));
             Add<SceneSLSystem>(Make("SceneSLSystem"));

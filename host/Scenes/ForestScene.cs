@@ -21,10 +21,7 @@ namespace Host
             RegisterForestAssets();
             Add<GameManager>(Make("GameManager"), ("playerPrefab", PlayerPrefab()));
             Add<EventSystem>(Make("EventSystem"));
-            GameObject camera = Make("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(4, 4, -10);
-            Add<Camera>(camera).orthographicSize = 5;
+            MainCamera(new Vector3(4, 4, -10), 5);
 
             Add<ArgumentReader>(Make("ArgumentReader"));
             Add<TestAssistant>(Make("TestAssistant"));

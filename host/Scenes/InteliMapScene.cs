@@ -32,10 +32,7 @@ namespace Host
             Add<Canvas>(ui);
             Add<Text>(Make("Help", ui), ("text", "WASD move, R regenerate, F hide UI"));
 
-            GameObject camera = Make("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0, 0, -10);
-            Add<Camera>(camera).orthographicSize = 5;
+            GameObject camera = MainCamera(new Vector3(0, 0, -10), 5);
             Add<Examples168Controller>(camera, ("schematics", schematics), ("ui", ui), ("speed", 1f));
 
             Add<Example2Movement>(Make("Mover2"), ("xStart", -5f), ("xEnd", 5f), ("speed", 2f));

@@ -25,9 +25,7 @@ namespace Host
         {
             Add<GameManager>(Make("GameManager"), ("playerPrefab", PlayerPrefab()));
             Add<EventSystem>(Make("EventSystem"));
-            GameObject camera = Make("Main Camera");
-            camera.tag = "MainCamera";
-            Add<Camera>(camera);
+            MainCamera(Vector3.zero, 5);
 
             GameObject spawn1 = Make("SpawnPoint1"), spawn2 = Make("SpawnPoint2");
             spawn1.transform.position = new Vector3(2, 1, 0);
