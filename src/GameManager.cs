@@ -59,6 +59,7 @@ public class GameManager : NetworkManager
         if (ArgumentReader.Instance && !string.IsNullOrEmpty(ArgumentReader.Instance.MapID))
         {
             string mapId = ArgumentReader.Instance.MapID;
+            WorldBuilder.Instance.GenerateForest();
             SceneSLSystem.Instance.LoadBiome(mapId, () => { Debug.Log("Failed to load map " + mapId); });
         }
         else

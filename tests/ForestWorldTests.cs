@@ -28,16 +28,19 @@ namespace Tests
         }
 
         [Fact]
-        public void SavedMapLoadsBackWithTheSameTilesAndProps()
+        public void SavedMapLoadsBackWithTheSameTilesAndPropsAndThePoolButtons()
         {
+            using var services = new StubServices(semanticDb: true);
             string saved = HostRun.Process("frames 5\nkey M\nframes 5\ndump\nquit\n", playFabData, "--scene", "World", "--mapPrompt", "pine");
             string mapId = Regex.Match(saved, @"Map saved as (MapId_\w+)").Groups[1].Value;
             Assert.Contains(mapId, File.ReadAllText(playFabData));
 
-            string loaded = HostRun.Process("frames 5\ndump\nquit\n", playFabData, "--scene", "World", "--mapId", mapId);
+            string loaded = HostRun.Process("frames 5\ndump PoolButtons\ndump\nquit\n", playFabData, "--scene", "World", "--mapId", mapId);
 
             Assert.Equal(Line(saved, "Layer 0"), Line(loaded, "Layer 0"));
             Assert.Equal(Props(saved), Props(loaded));
+            Assert.DoesNotContain("ERROR", loaded);
+            Assert.Equal(12, Regex.Matches(loaded.Split("> dump\n")[0], @"^  \w+ pos=\(.*\) text=", RegexOptions.Multiline).Count);
         }
 
         [Fact]
