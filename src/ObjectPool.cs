@@ -44,6 +44,9 @@ public class ObjectPool
 
                 var spriteRenderer = go.GetComponent<SpriteRenderer>();
 
+                if (!spriteRenderer)
+                    spriteRenderer = go.GetComponentInChildren<SpriteRenderer>();
+
                 go.GetComponent<Prop>().pool = this;
 
                 pooledObjects.Add(new PooledObject { obj = go, rend = spriteRenderer, offset = AiObject.offset });
@@ -208,6 +211,7 @@ public class ObjectPool
 
 
         GameObject go = UnityEngine.Object.Instantiate(targetObject.obj);
+        go.GetComponent<Prop>().pool = this;
 
         var spriteRenderer = go.GetComponent<SpriteRenderer>();
 

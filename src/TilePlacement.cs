@@ -492,8 +492,8 @@ public class TilePlacement : IBiome
 
         for (int i = 0; i < generatedMapsGrid.Count; i++)
         {
-            generatedMapsGrid[i].startX = generatedMapsGrid[i].i * 8;
-            generatedMapsGrid[i].startY = generatedMapsGrid[i].j * 8;
+            generatedMapsGrid[i].startX = generatedMapsGrid[i].i * data.forest.Size;
+            generatedMapsGrid[i].startY = generatedMapsGrid[i].j * data.forest.Size;
         }
         
         MapGrid m = null;
@@ -860,7 +860,7 @@ public class TilePlacement : IBiome
         {
             List<Point> path = new List<Point>();
 
-            while (path.Count <= 0)
+            for (int tries = 0; path.Count <= 0 && tries < 100; tries++)
             {
                 int x1 = 0, x2 = 0, y1, y2;
 
@@ -905,8 +905,8 @@ public class TilePlacement : IBiome
 
                 try
                 {
-                    grassGrid[_id][path[j].x + 1][path[j].y] = 1;
-                    grassGrid[_id][path[j].x - 1][path[j].y] = 0;
+                    grassGrid[_id][path[j].x + 1][path[j].y] = 0;
+                    dirtGrid[_id][path[j].x + 1][path[j].y] = 1;
                     baseGrid[_id][path[j].x + 1, path[j].y] = 2;
 
                     baseMap.SetTile(new Vector3Int(startX + path[j].x + 1, startY + path[j].y, 0), tb);
@@ -917,8 +917,8 @@ public class TilePlacement : IBiome
 
                 try
                 {
-                    grassGrid[_id][path[j].x][path[j].y + 1] = 1;
-                    grassGrid[_id][path[j].x][path[j].y - 1] = 0;
+                    grassGrid[_id][path[j].x - 1][path[j].y] = 0;
+                    dirtGrid[_id][path[j].x - 1][path[j].y] = 1;
                     baseGrid[_id][path[j].x - 1, path[j].y] = 2;
 
                     baseMap.SetTile(new Vector3Int(startX + path[j].x - 1, startY + path[j].y, 0), tb);
@@ -929,8 +929,8 @@ public class TilePlacement : IBiome
                 
                 try
                 {
-                    grassGrid[_id][path[j].x + 1][path[j].y + 1] = 1;
-                    grassGrid[_id][path[j].x - 1][path[j].y - 1] = 0;
+                    grassGrid[_id][path[j].x][path[j].y + 1] = 0;
+                    dirtGrid[_id][path[j].x][path[j].y + 1] = 1;
                     baseGrid[_id][path[j].x, path[j].y + 1] = 2;
 
                     baseMap.SetTile(new Vector3Int(startX + path[j].x, startY + path[j].y + 1, 0), tb);
@@ -941,8 +941,8 @@ public class TilePlacement : IBiome
 
                 try
                 {
-                    grassGrid[_id][path[j].x - 1][path[j].y + 1] = 1;
-                    grassGrid[_id][path[j].x + 1][path[j].y - 1] = 0;
+                    grassGrid[_id][path[j].x][path[j].y - 1] = 0;
+                    dirtGrid[_id][path[j].x][path[j].y - 1] = 1;
                     baseGrid[_id][path[j].x, path[j].y - 1] = 2;
 
                     baseMap.SetTile(new Vector3Int(startX + path[j].x, startY + path[j].y - 1, 0), tb);
@@ -1091,6 +1091,10 @@ public class TilePlacement : IBiome
                 {
                     props.Remove(t1);
                     trees.Remove(t1);
+
+                    if (j < i)
+                        i--;
+                    j--;
                 }
             }
         }
@@ -1216,7 +1220,7 @@ public class TilePlacement : IBiome
                     }
                 }
 
-                if (Vector3Int.Distance(new Vector3Int(i, j), closestTree) < 1)
+                if (Vector3Int.Distance(new Vector3Int(i, j), closestTree) <= 1.5f)
                 {
                     if (rand < data.forest.data.bushes_Probability)
                     {
@@ -1329,20 +1333,18 @@ public class TilePlacement : IBiome
                     try
                     {
                         if (s[j].x >= 50 || s[j].y >= 50)
-                            s.RemoveAt(j);
-
-                        if (waterGrid[_id][s[j].x][s[j].y] == 1 || dirtGrid[_id][s[j].x][s[j].y] == 1 ||
+                            s.RemoveAt(j--);
+                        else if (waterGrid[_id][s[j].x][s[j].y] == 1 || dirtGrid[_id][s[j].x][s[j].y] == 1 ||
                             (trees[i].x == s[j].x && trees[i].y == s[j].y))
-                            s.RemoveAt(j);
-
-                        if (props.Contains(s[j]))
-                            s.RemoveAt(j);
+                            s.RemoveAt(j--);
+                        else if (props.Contains(s[j]))
+                            s.RemoveAt(j--);
                     }
                     catch (Exception ignored)
                     {
                         try
                         {
-                            s.RemoveAt(j);
+                            s.RemoveAt(j--);
                         }
                         catch (Exception ignored_)
                         {
@@ -1350,7 +1352,9 @@ public class TilePlacement : IBiome
                     }
                 }
 
-                groups.Add(s);
+                // A tree with no free cell around it gives no group
+                if (s.Count > 0)
+                    groups.Add(s);
             }
         }
 
@@ -1386,7 +1390,7 @@ public class TilePlacement : IBiome
             for (int j = 0; j < finalGroups.Count; j++)
             {
                 Vector3Int p1 = centerPoints[i];
-                Vector3Int p2 = centerPoints[j];
+                Vector3Int p2 = centerPoints[groups.IndexOf(finalGroups[j])];
 
                 if (Mathf.Abs(p1.x - p2.x) < 3 && Mathf.Abs(p1.y - p2.y) < 3)
                 {
@@ -1635,7 +1639,7 @@ public class TilePlacement : IBiome
 
     public TileBase getTileCollider(int tileId)
     {
-        for (int i = 0; i < data.tiles.Length; i++)
+        for (int i = 0; i < data.colliderTiles.Length; i++)
         {
             if (data.colliderTiles[i].id == tileId)
                 return data.colliderTiles[i].tile;

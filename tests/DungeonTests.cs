@@ -39,14 +39,18 @@ namespace Tests
         public void WalkingEastMakesTheNeighbourCurrentAndRemovesFarChunks()
         {
             using var services = new StubServices(semanticDb: true);
-            string output = HostRun.Process("hold D 400\ndump\nquit\n", playFabData, "--scene", "Dungeon");
+            string[] output = HostRun.Process("hold D 400\ndump\nhold A 400\ndump\nquit\n", playFabData, "--scene", "Dungeon").Split("> hold A");
 
             // The player is four chunks (6.4 each) east: the ring around chunk 4 exists, chunks 5 away are gone.
-            Assert.Matches(@"Player\(Clone\) pos=\(2[6-9]\.", output);
-            Assert.Contains(Positions(output, "Prop"), p => p.x > 32);
-            Assert.DoesNotContain(Positions(output, "Prop"), p => p.x < 0);
-            Assert.DoesNotContain(Positions(output, "Monster"), p => p.x < 0);
-            Assert.DoesNotContain("ERROR", output);
+            Assert.Matches(@"Player\(Clone\) pos=\(2[6-9]\.", output[0]);
+            Assert.Contains(Positions(output[0], "Prop"), p => p.x > 32);
+            Assert.DoesNotContain(Positions(output[0], "Prop"), p => p.x < 0);
+            Assert.DoesNotContain(Positions(output[0], "Monster"), p => p.x < 0);
+            Assert.DoesNotContain("ERROR", output[1]);
+            // Back at the start, the chunks west of it are generated again, with the same props and monsters.
+            string start = HostRun.Process("frames 5\ndump\nquit\n", playFabData, "--scene", "Dungeon");
+            Assert.Equal(Positions(start, "Prop").Where(p => p.x < 0).OrderBy(p => p), Positions(output[1], "Prop").Where(p => p.x < 0).OrderBy(p => p));
+            Assert.Equal(Positions(start, "Monster").Where(p => p.x < 0).OrderBy(p => p), Positions(output[1], "Monster").Where(p => p.x < 0).OrderBy(p => p));
         }
 
         [Fact]

@@ -77,17 +77,17 @@ namespace Database
             return result;
         }
         
-        public static string SaveToJsonFile<T1, T2>(object table) where T1: Abstract.BaseTable<T2> where T2: Abstract.BaseTableItem
+        public static string SaveToJsonFile<T1, T2>(object table, string jsonFileName) where T1: Abstract.BaseTable<T2> where T2: Abstract.BaseTableItem
         {
-            // The file name comes from the table type, not the property, so any CellItemsTable is
-            // written to Assets/Resources/Database/CellItemsTable.json, overwriting that file.
-            var jsonFileRootPath = Path.Combine(AbsoluteDatabaseJsonFilesRootPath, typeof(T1).Name) + ".json";
+            // The file name is the table's own, as Read loads it: nameof(ForestLakeTable) is
+            // written to Assets/Resources/Database/ForestLakeTable.json.
+            var jsonFileRootPath = Path.Combine(AbsoluteDatabaseJsonFilesRootPath, jsonFileName) + ".json";
             
             var json = JsonHelper.SerializeObject(table);
             
             File.WriteAllText(jsonFileRootPath, json);
             
-            Debug.Log($"{typeof(T1).Name} saved to {jsonFileRootPath}");
+            Debug.Log($"{jsonFileName} saved to {jsonFileRootPath}");
 
             return jsonFileRootPath;
         }

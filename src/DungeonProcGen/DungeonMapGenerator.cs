@@ -355,6 +355,12 @@ namespace DungeonProcGen
 				return;
 			}
 
+			// Neighbours cleaned up since are dropped, so they are generated and the tile mask drawn again
+			if (!Array.TrueForAll(new[] { dungeon.northDungeon, dungeon.northEastDungeon, dungeon.northWestDungeon, dungeon.westDungeon, dungeon.eastDungeon, dungeon.southDungeon, dungeon.southEastDungeon, dungeon.southWestDungeon }, dungeons.Contains)) {
+				dungeon.northDungeon = dungeon.northEastDungeon = dungeon.northWestDungeon = dungeon.westDungeon = dungeon.eastDungeon = dungeon.southDungeon = dungeon.southEastDungeon = dungeon.southWestDungeon = null;
+				dungeon.isComputedTileMask = false;
+			}
+
 			for (int i = 0; i < dungeons.Count; i++) {
 				if (dungeon.startX == dungeons[i].startX && dungeon.startY == dungeons[i].startY - dungeons[i].height) {
 					dungeon.northDungeon = dungeons[i];

@@ -46,7 +46,7 @@ namespace Generation
 					{
 						var neighbour = neighbours[j];
 
-						if(lakeTiles.Contains(neighbour) == false && Random.value < currentProbability)
+						if(lakeTiles.Contains(neighbour) == false && newLakeTiles.Contains(neighbour) == false && Random.value < currentProbability)
 						{
 							newLakeTiles.Add(neighbour);
 							groupWasExpanded = true;
