@@ -10,7 +10,7 @@ public class AvatarAPIHandler : MonoBehaviour {
     public IEnumerator GetAvatarData(string avatarId, Action<AvatarData> callback)
     {
         string url = (ConstantVars.useCors? ConstantVars.CORS_URL + ConstantVars.AVATAR_DB_URL: ConstantVars.AVATAR_DB_URL) + "avatar?id=" + avatarId;
-        UnityWebRequest request = UnityWebRequest.Get(url);
+        using UnityWebRequest request = UnityWebRequest.Get(url);
 
         yield return request.SendWebRequest();
 
@@ -38,7 +38,7 @@ public class AvatarAPIHandler : MonoBehaviour {
         form.AddField("owner", ownerId);
         form.AddField("data", avatarData);
 
-        UnityWebRequest request = UnityWebRequest.Post(url, form);
+        using UnityWebRequest request = UnityWebRequest.Post(url, form);
 
         yield return request.SendWebRequest();
 
@@ -58,7 +58,7 @@ public class AvatarAPIHandler : MonoBehaviour {
     public IEnumerator DeleteAvatar(string avatarId, Action<bool> callback)
     {
         string url = (ConstantVars.useCors? ConstantVars.CORS_URL + ConstantVars.AVATAR_DB_URL: ConstantVars.AVATAR_DB_URL) + "avatar?id=" + avatarId;
-        UnityWebRequest request = UnityWebRequest.Delete(url);
+        using UnityWebRequest request = UnityWebRequest.Delete(url);
 
         yield return request.SendWebRequest();
 
@@ -76,7 +76,7 @@ public class AvatarAPIHandler : MonoBehaviour {
     public IEnumerator GetAvatarIds(Action<string> callback)
     {
         string url = (ConstantVars.useCors? ConstantVars.CORS_URL + ConstantVars.AVATAR_DB_URL: ConstantVars.AVATAR_DB_URL) + "avatar_ids";
-        UnityWebRequest request = UnityWebRequest.Get(url);
+        using UnityWebRequest request = UnityWebRequest.Get(url);
 
         yield return request.SendWebRequest();
 
@@ -95,7 +95,7 @@ public class AvatarAPIHandler : MonoBehaviour {
     public IEnumerator GetAvatarIdsOf(string ownerId, Action<List<AvatarId>> callback)
     {
         string url = (ConstantVars.useCors? ConstantVars.CORS_URL + ConstantVars.AVATAR_DB_URL: ConstantVars.AVATAR_DB_URL) + "avatar_ids_of?owner=" + ownerId;
-        UnityWebRequest request = UnityWebRequest.Get(url);
+        using UnityWebRequest request = UnityWebRequest.Get(url);
 
         yield return request.SendWebRequest();
 

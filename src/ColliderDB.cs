@@ -26,7 +26,7 @@ public class ColliderDB : MonoBehaviour {
     IEnumerator LoadCollidersIDs()
     {
         string url = (ConstantVars.useCors? ConstantVars.CORS_URL + ConstantVars.COLLIDER_DB_URL: ConstantVars.COLLIDER_DB_URL) + "collider_ids";
-        UnityWebRequest request = UnityWebRequest.Get(url);
+        using UnityWebRequest request = UnityWebRequest.Get(url);
 
         yield return request.SendWebRequest();
 
@@ -44,7 +44,7 @@ public class ColliderDB : MonoBehaviour {
     IEnumerator LoadCollider(string colliderId)
     {
         string url = (ConstantVars.useCors? ConstantVars.CORS_URL + ConstantVars.COLLIDER_DB_URL: ConstantVars.COLLIDER_DB_URL) + "collider?id=" + colliderId;
-        UnityWebRequest request = UnityWebRequest.Get(url);
+        using UnityWebRequest request = UnityWebRequest.Get(url);
 
         yield return request.SendWebRequest();
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using TMPro;
 using Mirror;
 using System;
+using System.Globalization;
 using Newtonsoft.Json;
 
 using System.Collections;
@@ -52,7 +53,7 @@ public class ColliderEditor : MonoBehaviour
         string baseUrl = ConstantVars.useCors ? ConstantVars.CORS_URL + ConstantVars.COLLIDER_DB_URL : ConstantVars.COLLIDER_DB_URL;
         string url = baseUrl + "collider?id=" + colliderId;
 
-        UnityWebRequest request = UnityWebRequest.Get(url);
+        using UnityWebRequest request = UnityWebRequest.Get(url);
 
         yield return request.SendWebRequest();
 
@@ -98,12 +99,12 @@ public class ColliderEditor : MonoBehaviour
 
         var form = new WWWForm();
         form.AddField("id", colliderId);
-        form.AddField("offsetX", imgCollider.offset.x.ToString());
-        form.AddField("offsetY", imgCollider.offset.y.ToString());
-        form.AddField("width", imgCollider.size.x.ToString());
-        form.AddField("height", imgCollider.size.y.ToString());
+        form.AddField("offsetX", imgCollider.offset.x.ToString(CultureInfo.InvariantCulture));
+        form.AddField("offsetY", imgCollider.offset.y.ToString(CultureInfo.InvariantCulture));
+        form.AddField("width", imgCollider.size.x.ToString(CultureInfo.InvariantCulture));
+        form.AddField("height", imgCollider.size.y.ToString(CultureInfo.InvariantCulture));
 
-        UnityWebRequest request = UnityWebRequest.Post(url, form);
+        using UnityWebRequest request = UnityWebRequest.Post(url, form);
 
         yield return request.SendWebRequest();
 
@@ -122,7 +123,7 @@ public class ColliderEditor : MonoBehaviour
         string baseUrl = ConstantVars.useCors ? ConstantVars.CORS_URL + ConstantVars.COLLIDER_DB_URL : ConstantVars.COLLIDER_DB_URL;
         string url = baseUrl + "collider?id=" + colliderId;
 
-        UnityWebRequest request = UnityWebRequest.Delete(url);
+        using UnityWebRequest request = UnityWebRequest.Delete(url);
 
         yield return request.SendWebRequest();
 

@@ -70,6 +70,7 @@ public class ObjectPool
         {
             this.textures = textures;
             int textIndex = UnityEngine.Random.Range(0, textures.Length);
+            if (textures[textIndex] == null) return;
 
             if (pooledObjects.Count > 0)
             {

@@ -183,7 +183,11 @@ public class PipelineRequester : MonoBehaviour
                 }
 
                 if (left_sn.Count > 0) {
-                    LoadImage (left_sn.ToArray(), left_i.ToArray(), left_wH.ToArray(), prompts, callback, type, split, guidance_scale, strength, req_type, bypassSemantic = true);
+                    LoadImage (left_sn.ToArray(), left_i.ToArray(), left_wH.ToArray(), prompts, (generated, generatedB64) => {
+                        for (int i = 0, k = 0; i < textures.Length; i++)
+                            if (textures[i] == null) { textures[i] = generated[k]; b64Strings[i] = generatedB64[k++]; }
+                        callback.Invoke(textures, b64Strings);
+                    }, type, split, guidance_scale, strength, req_type, bypassSemantic = true);
                 }
                 else {
                     callback.Invoke(textures, b64Strings);
@@ -284,7 +288,7 @@ public class PipelineRequester : MonoBehaviour
         string[] b64Strings = new string[input.Length];
         for (int i = 0; i < input.Length; i++) {
             UnityWebRequest web = new UnityWebRequest(url, "POST");
-            string _toSend = "{\"input\":{\"guidance_scale\":" + guidance_scale + ",\"input\":\"" + input[i] + "\",\"prompts\":\"" + prompts + "\",\"split\":\"" + split + "\",\"strength\":" + strength + ",\"req_type\":\"" + req_type + "\",\"width\":" + wH[i].Item1 + ",\"height\":" + wH[i].Item2 + ",\"seed\":" + UnityEngine.Random.Range(1, 1000) + "}}";
+            string _toSend = "{\"input\":{\"guidance_scale\":" + JsonConvert.ToString(guidance_scale) + ",\"input\":\"" + input[i] + "\",\"prompts\":" + JsonConvert.ToString(prompts) + ",\"split\":\"" + split + "\",\"strength\":" + JsonConvert.ToString(strength) + ",\"req_type\":\"" + req_type + "\",\"width\":" + wH[i].Item1 + ",\"height\":" + wH[i].Item2 + ",\"seed\":" + UnityEngine.Random.Range(1, 1000) + "}}";
 
             byte[] jsonToSend = new System.Text.UTF8Encoding().GetBytes(_toSend);
             web.uploadHandler = new UploadHandlerRaw(jsonToSend);
@@ -326,7 +330,7 @@ public class PipelineRequester : MonoBehaviour
         string[] b64Strings = new string[image.Length];
         for (int i = 0; i < image.Length; i++) {
             UnityWebRequest web = new UnityWebRequest(url, "POST");
-            string _toSend = "{\"input\":{\"image\":\"" + image[i] + "\",\"object\":\"" + _object + "\",\"adjective\":\"" + adjective + "\"}}";
+            string _toSend = "{\"input\":{\"image\":\"" + image[i] + "\",\"object\":\"" + _object + "\",\"adjective\":" + JsonConvert.ToString(adjective) + "}}";
 
             byte[] jsonToSend = new System.Text.UTF8Encoding().GetBytes(_toSend);
             web.uploadHandler = new UploadHandlerRaw(jsonToSend);
@@ -369,6 +373,7 @@ public class PipelineRequester : MonoBehaviour
                             b64Strings[i] = root2.output.remapped;
                         }
                     }
+                    web2.Dispose();
                 }
             }
 
@@ -402,7 +407,8 @@ public class PipelineRequester : MonoBehaviour
                 }
                 var a = (input.Item1[index], input.Item2[index], input.Item3[index], input.Item4[index]);
                 (int, int)[] wH = new (int, int)[] {(((int)a.Item3),((int)a.Item4)) };
-                var t = textures[UnityEngine.Random.Range(0, textures.Length)].texture;
+                var t = textures[UnityEngine.Random.Range(0, textures.Length)]?.texture;
+                if (t == null) return;
                 spriteGenerateDialog.AddAIAction(spriteName, tempSN, rends[0].sprite);
                 for (int i = 0; i < rends.Count; i++) {
                     rends[i].sprite = Sprite.Create(t,new Rect(0,0,t.width,t.height),new Vector2(0.5f, 0.5f));  
@@ -429,7 +435,7 @@ public class PipelineRequester : MonoBehaviour
 
     IEnumerator GetDescriptionHandler (string url, string prompt, string adjective, GetDescriptionCallback callback) {
         UnityWebRequest web = new UnityWebRequest(url, "POST");
-        string _toSend = "{\"input\":{\"filename\":\"" + prompt + "\",\"adjective\":\"" + adjective + "\"}}";
+        string _toSend = "{\"input\":{\"filename\":\"" + prompt + "\",\"adjective\":" + JsonConvert.ToString(adjective) + "}}";
 
         byte[] jsonToSend = new System.Text.UTF8Encoding().GetBytes(_toSend);
         web.uploadHandler = new UploadHandlerRaw(jsonToSend);
@@ -470,7 +476,7 @@ public class PipelineRequester : MonoBehaviour
         string split = "none"; 
         string req_type = "wassy_txt";
         UnityWebRequest web = new UnityWebRequest(url, "POST");
-        string _toSend = "{\"input\":{\"guidance_scale\":" + guidance_scale + ",\"input\":\"" + input + "\",\"prompts\":\"" + prompt + "\",\"split\":\"" + split + "\",\"strength\":" + strength + ",\"req_type\":\"" + req_type + "\",\"width\":" + width + ",\"height\":" + height + "}}";
+        string _toSend = "{\"input\":{\"guidance_scale\":" + JsonConvert.ToString(guidance_scale) + ",\"input\":\"" + input + "\",\"prompts\":" + JsonConvert.ToString(prompt) + ",\"split\":\"" + split + "\",\"strength\":" + JsonConvert.ToString(strength) + ",\"req_type\":\"" + req_type + "\",\"width\":" + width + ",\"height\":" + height + "}}";
 
         byte[] jsonToSend = new System.Text.UTF8Encoding().GetBytes(_toSend);
         web.uploadHandler = new UploadHandlerRaw(jsonToSend);

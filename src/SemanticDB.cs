@@ -43,9 +43,9 @@ public class SemanticDB : MonoBehaviour
 
     private IEnumerator GetImageRoutine(string query, string type, Action<SemanticObject> callback)
     {
-        string url = semanticDBURL + $"query_data?query={query}&type={type}";
+        string url = semanticDBURL + $"query_data?query={Uri.EscapeDataString(query)}&type={Uri.EscapeDataString(type)}";
 
-        UnityWebRequest request = UnityWebRequest.Get(url);
+        using UnityWebRequest request = UnityWebRequest.Get(url);
 
         yield return request.SendWebRequest();
 
@@ -77,9 +77,9 @@ public class SemanticDB : MonoBehaviour
         {
             types[i] = Regex.Replace(types[i], @"[\d-]", string.Empty);
 
-            string url = semanticDBURL + $"query_data?query={queries[i]}&type={types[i]}";
+            string url = semanticDBURL + $"query_data?query={Uri.EscapeDataString(queries[i])}&type={Uri.EscapeDataString(types[i])}";
 
-            UnityWebRequest request = UnityWebRequest.Get(url);
+            using UnityWebRequest request = UnityWebRequest.Get(url);
 
             yield return request.SendWebRequest();
 

@@ -177,6 +177,7 @@ public class SpriteGenerateDialog : MonoBehaviour
             (string inputImageUrl, char tiletype, float width, float height) = (inputImages[selectedInputIndex], type[selectedInputIndex], widths[selectedInputIndex], heights[selectedInputIndex]);
             (int, int)[] inputSize = new (int, int)[] { ((int)width, (int)height) };
             int index = UnityEngine.Random.Range(0, textures.Length);
+            if (textures[index] == null) return;
             Texture2D texture = textures[index].texture;
 
             Sprite sprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
@@ -332,24 +333,28 @@ public class SpriteGenerateDialog : MonoBehaviour
     private void DoTargetGenerate()
     {
         SpriteRenderer rend = _lastRend;
+        string spriteName = _spriteName;
         GameObject refObject = rend.gameObject;
         string type = refObject.tag;
+        _generating = aiIsEnabled();
 
         PipelineRequester.LoadImageCallback loadImageCallback = (TextureObject[] textures, string[] b64Strings) =>
         {
+            _generating = false;
             (string[] inputImages, string types, float[] widths, float[] heights, string[] names) =
             PipelineRequester.Instance.pipelineInfoData.getAllInputImages(type);
             (string inputImageUrl, char tiletype, float width, float height) = (inputImages[0], types[0], widths[0], heights[0]);
             (int, int)[] inputSize = new (int, int)[] { ((int)width, (int)height) };
             int index = UnityEngine.Random.Range(0, textures.Length);
+            if (textures[index] == null) return;
 
             Texture2D texture = textures[index].texture;
             Sprite sprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 
-            _spriteName = _spriteName.GetCleanName();
-            string tag = _spriteName;
-            _spriteName = Regex.Replace(_spriteName, @"\d", string.Empty).Trim();
-            _actions.Push(new AIActions(_spriteName, tag, _lastRend.sprite));
+            spriteName = spriteName.GetCleanName();
+            string tag = spriteName;
+            spriteName = Regex.Replace(spriteName, @"\d", string.Empty).Trim();
+            _actions.Push(new AIActions(spriteName, tag, rend.sprite));
 
             outputImage.sprite = sprite;
             TilePlacement tilePlacement = (TilePlacement)WorldBuilder.Instance.CurrentBiome;
@@ -376,10 +381,11 @@ public class SpriteGenerateDialog : MonoBehaviour
         TilePlacement tilePlacement = (TilePlacement)WorldBuilder.Instance.CurrentBiome;
         for (int i = 0; i < rends.Count; i++)
         {
+            if (!syncEditing) rends[i].sprite = sprite;
             tilePlacement.SetCustomSpriteId(rends[i].gameObject.GetCleanName(), rends[i].transform.position.x, rends[i].transform.position.y, spriteId.id);
             aiData.Add(new AIData(rends[i].transform.position.x, rends[i].transform.position.y));
         }
-        syncEditing.EditAITexture(JsonConvert.SerializeObject(aiData), objectName, spriteId.id);
+        if (syncEditing) syncEditing.EditAITexture(JsonConvert.SerializeObject(aiData), objectName, spriteId.id);
     }
 
     private void ClearDoTargetMake()

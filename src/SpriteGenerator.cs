@@ -89,7 +89,7 @@ public class SpriteGenerator : MonoBehaviour
 
         string baseUrl = "";
 
-        var url = baseUrl + "https://sprites.example/?s=" + prompt;
+        var url = baseUrl + "https://sprites.example/?s=" + Uri.EscapeDataString(prompt);
         OnLoadingStarted();
         StartCoroutine(GetImage(url, prompt));
     }

@@ -113,6 +113,12 @@ namespace Tests
         [Fact]
         public void GenerateWithoutAiOrTargetSendsNothingAndTheDialogStaysUsable()
         {
+            // Without the services every generation fails: the pool and the targeted prop keep their sprites.
+            string down = World("toggle MultiSelectToggle\nchoose InputImagesDropdown 11\nclick GenerateButton\nwait\n" +
+                "click BackButton\nclick EditModeButton\nclick Flower(Clone)\nframes 40\nclick Flower(Clone)\nclick YesButton\nclick GenerateButton\nwait");
+            Assert.Contains("> click YesButton", down);
+            Assert.DoesNotContain("at SpriteGenerateDialog", down);
+
             using var services = new StubServices();
             string output = World("click GenerateButton\ntoggle MultiSelectToggle\ntoggle AIToggle\nclick GenerateButton\nwait\ndump OutputImage\ntoggle AIToggle\nclick GenerateButton\nwait");
 
@@ -121,6 +127,27 @@ namespace Tests
             Assert.Matches(@"OutputImage pos=\(0, 0\) image=png32x48#", output);
         }
     
+        [Fact]
+        public void OnADecimalCommaLocaleTheModelTexturesThePoolAndTheColliderIsStoredAsShown()
+        {
+            using var services = new StubServices();
+            string lcAll = System.Environment.GetEnvironmentVariable("LC_ALL");
+            System.Environment.SetEnvironmentVariable("LC_ALL", "de_DE.UTF-8");
+            string output;
+            try
+            {
+                output = World("toggle MultiSelectToggle\nchoose InputImagesDropdown 11\nclick GenerateButton\nwait\n" +
+                    "click EditModeButton\nchoose dropdown 1\ntype searchInput Flower\nclick selectButton\nclick colliderButton\nwait\ndrag 1700 200 1790 260\nclick SaveButton\nwait");
+            }
+            finally { System.Environment.SetEnvironmentVariable("LC_ALL", lcAll); }
+
+            Assert.Matches(@"^png32x32#\w+$", Main(output, "Flower"));
+            float width = float.Parse(Regex.Match(output, @"ColliderImage pos=\S+ \S+ image=\S+ box=\(([\d.]+),").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+            using var http = new System.Net.Http.HttpClient();
+            string stored = http.GetStringAsync(services.Url + "/colliders.game-services.example/collider?id=11,0").Result;
+            Assert.Equal(width, System.Text.Json.JsonDocument.Parse(stored).RootElement.GetProperty("width").GetSingle(), 3);
+        }
+
         [Fact]
         public void ColliderEditorSavesSizeAndNameThatLaterRunsApplyAndDeletesACustomSprite()
         {
