@@ -207,7 +207,7 @@ public class EditingUI : MonoBehaviour
 
         if (MouseEditor.Instance)
         {
-            MouseEditor.Instance.SetEditingLayer(categoryName == "Tile" ? LayerEditing.Tile : LayerEditing.Layer1);
+            ChangeEditingLayerDropdown(dropdown.value);
         }
     }
 
@@ -386,8 +386,9 @@ public class EditingUI : MonoBehaviour
         List<EditItemObject> potentialObjects = new List<EditItemObject>();
         for (int i = 0; i < editItemObjects.Count; i++)
         {
-            if ((editItemObjects[i].isProp && MouseEditor.Instance.currentLayer != LayerEditing.Tile)
+            if (((editItemObjects[i].isProp && MouseEditor.Instance.currentLayer != LayerEditing.Tile)
             || (!editItemObjects[i].isProp && MouseEditor.Instance.currentLayer == LayerEditing.Tile))
+            && (selectedCategory == null || editItemObjects[i].category == selectedCategory))
             {
                 potentialObjects.Add(editItemObjects[i]);
             }

@@ -422,7 +422,7 @@ public class SyncEditing : NetworkBehaviour
             });
         }
 
-        var oldSprite = newSprite ? action.Sprite : null;
+        var oldSprite = newSprite ? biome.GetOldTexture(action.ObjName[0], action.X[0], action.Y[0]) : null;
         (undo ? undoneActions : actions).Push(new EditTextureAction(action.ObjName, action.X, action.Y, action.SpriteId, oldSprite));
     }
 

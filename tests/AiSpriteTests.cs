@@ -103,11 +103,12 @@ namespace Tests
         public void UndoAndRedoBringTheOldAndTheNewSpriteBack()
         {
             using var services = new StubServices(semanticDb: true);
-            string[] runs = Regex.Split(World("toggle MultiSelectToggle\nchoose InputImagesDropdown 11\nclick GenerateButton\nwait\ndump\nclick UndoButton\nwait\ndump\nclick RedoButton\nwait"), "> click (?:Undo|Redo)Button");
+            string[] runs = Regex.Split(World("toggle MultiSelectToggle\nchoose InputImagesDropdown 11\nclick GenerateButton\nwait\ndump\nclick UndoButton\nwait\ndump\nclick RedoButton\nwait\ndump\nclick UndoButton\nwait"), "> click (?:Undo|Redo)Button");
 
             Assert.Matches("^png32x32#", Main(runs[0], "Flower"));
             Assert.Equal(new[] { "Flower" }, Sprites(runs[1], "Flower"));
             Assert.Equal(Main(runs[0], "Flower"), Main(runs[2], "Flower"));
+            Assert.Equal(new[] { "Flower" }, Sprites(runs[3], "Flower"));
         }
 
         [Fact]

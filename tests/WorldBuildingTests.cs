@@ -95,6 +95,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ToolsAndThePhantomLetGoOfWhatTheyLeave()
+        {
+            string output = Run(PropsOff + $"toggle ObjectsCollectionToolToggle\nclick dirt\nclick grass\nmouse {At(2, 2)}\ntoggle SelectToolToggle\nmouse {At(5, 5)}\n" +
+                $"dump PhantomCursorFollower\ntap {At(1, 1)}\ntap {At(2, 2)}\ntoggle RotateToolToggle\nclick SaveWorldButton\ndrag {At(-3, -3)} {At(-2.25f, -3)}\n" +
+                $"toggle ScaleToolToggle\ndrag {At(-4, -6)} {At(-2, -6)}\n" + string.Concat(Enumerable.Repeat("click ZoomOutButton\n", 10)) +
+                $"toggle RotateToolToggle\ndrag 1635 540 1675 540\ntoggle ScaleToolToggle\ndrag 1635 540 1743 540\n{Grid}\n");
+
+            Assert.Contains("PhantomCursorFollower pos=(2, 2)", output);
+            Assert.DoesNotContain("\"SO\":1", output);
+            Assert.Matches(@"pos=\(-3, -3\) rot=90 sprite", output);
+            Assert.Matches(@"pos=\(-4, -6\) scale=2 sprite", output);
+        }
+
+        [Fact]
         public void PlacesTilesOnTheGridAndPropsFreelyMassReplacesAndUploads()
         {
             string output = Run(PropsOff + $"toggle ObjectsCollectionToolToggle\nclick dirt\nmouse {At(2.2f, 1.1f)}\ndump PhantomCursorFollower\ntap {At(2.2f, 1.1f)}\n" +

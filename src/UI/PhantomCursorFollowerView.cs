@@ -33,6 +33,7 @@ namespace UI
         {
             body.SetActive(true);
             
+            Singleton<MonoBehaviourEventsProvider>.Instance.OnUpdateEvent -= OnUpdate;
             Singleton<MonoBehaviourEventsProvider>.Instance.OnUpdateEvent += OnUpdate;
         }
 
@@ -115,6 +116,11 @@ namespace UI
         {
             GlobalEventsHelper.OnShowPhantomCursorFollowerEvent -= OnShowPhantomCursorFollower;
             GlobalEventsHelper.OnHidePhantomCursorFollowerEvent -= OnHidePhantomCursorFollower;
+        }
+
+        private void OnDestroy()
+        {
+            Singleton<MonoBehaviourEventsProvider>.Instance.OnUpdateEvent -= OnUpdate;
         }
 
         #endregion

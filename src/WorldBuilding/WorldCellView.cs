@@ -169,7 +169,14 @@ namespace WorldBuilding
                 return;
             }
 
-            Sprite sprite = await SpriteLoader.LoadSprite(Data.SpriteHolder.SpriteAddressable);
+            string spriteAddressable = Data.SpriteHolder.SpriteAddressable;
+            Sprite sprite = await SpriteLoader.LoadSprite(spriteAddressable);
+
+            if (this == null || Data?.SpriteHolder.SpriteAddressable != spriteAddressable)
+            {
+                return;
+            }
+
             spriteRenderer.sprite = sprite;
             spriteRenderer.spriteSortPoint = SpriteSortPoint.Pivot;
 

@@ -66,7 +66,7 @@ namespace WorldBuilding
         
         public WorldCellModel GetTopLeftNeighbourForCell(WorldCellModel cellModel)
         {
-            return GetCellAtPosition(cellModel.Positionable.Position + new Vector2(1,-1));
+            return GetCellAtPosition(cellModel.Positionable.Position + new Vector2(-1,1));
         }
 
         public WorldCellModel GetTopRightNeighbourForCell(WorldCellModel cellModel)
@@ -81,7 +81,7 @@ namespace WorldBuilding
 
         public WorldCellModel GetBottomRightNeighbourForCell(WorldCellModel cellModel)
         {
-            return GetCellAtPosition(cellModel.Positionable.Position + new Vector2(-1, 1));
+            return GetCellAtPosition(cellModel.Positionable.Position + new Vector2(1, -1));
         }
         
         

@@ -23,8 +23,14 @@ namespace UI.SpriteDisplayers
                 return;
             }
             
-            var sprite = await SpriteLoader.LoadSprite(Data);
+            var data = Data;
+            var sprite = await SpriteLoader.LoadSprite(data);
             
+            if (this == null || Data != data)
+            {
+                return;
+            }
+
             SetSprite(sprite);
             SetColor(Color.white);
         }

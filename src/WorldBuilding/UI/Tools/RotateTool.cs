@@ -71,6 +71,7 @@ namespace WorldBuilding.UI.Tools
         private void UnselectCurrentItem()
         {
             _currentCellModel?.Selectable.SetIsSelected(false);
+            _currentCellModel = null;
         }
     }
 }

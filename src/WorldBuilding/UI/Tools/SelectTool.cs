@@ -24,6 +24,7 @@ namespace WorldBuilding.UI.Tools
 
         private void SetSelectedCell(WorldCellModel cellModel)
         {
+            _worldCellModel?.SpriteHolder.SetSortingOrder(_originalSortingOrder);
             _worldCellModel?.Selectable.SetIsSelected(false);
             _worldCellModel = cellModel;
 
