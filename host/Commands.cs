@@ -188,7 +188,7 @@ namespace Host
                     case Image i when i.sprite != null: s.Append(" image=").Append(Label(i.sprite)); break;
                     case BoxCollider2D b: s.Append(FormattableString.Invariant($" box=({b.size.x:0.###}, {b.size.y:0.###})")); break;
                     case Text t: s.Append(" text=\"").Append(t.text).Append('"'); break;
-                    case TMP_Text t: s.Append(" text=\"").Append(t.text).Append('"'); break;
+                    case TMP_Text t: s.Append(" text=\"").Append(t.text).Append('"').Append(t.color.a < 1 ? FormattableString.Invariant($" alpha={t.color.a:0.##}") : ""); break;
                     case TMP_InputField f: s.Append(" input=\"").Append(f.text).Append('"'); break;
                     case Toggle t: s.Append(" on=").Append(t.isOn); break;
                     case TMP_Dropdown d when d.options.Count > d.value: s.Append(" choice=\"").Append(d.options[d.value].text).Append('"'); break;

@@ -45,7 +45,7 @@ public class Animal : MonoBehaviour
             animator.SetFloat("Horizontal", dir.x);
             animator.SetFloat("Vertical", dir.y);
             animator.SetFloat("Speed", dir.sqrMagnitude);
-            rb.MovePosition(rb.position + dir * moveSpeed * Time.fixedDeltaTime);
+            rb.MovePosition(rb.position + dir * moveSpeed * Time.deltaTime);
         }
         animator.SetBool("Moving", moving);
 

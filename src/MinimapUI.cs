@@ -10,7 +10,7 @@ public class MinimapUI : MonoBehaviour
     [SerializeField] private float maximumCameraValue;
     [SerializeField] private float incrementCameraValue;
 
-    private Camera minimapCamera { get => NetworkClient.localPlayer.GetComponent<Player>().miniMapCamera; }
+    private Camera minimapCamera { get => NetworkClient.localPlayer ? NetworkClient.localPlayer.GetComponent<Player>().miniMapCamera : null; }
 
     void Start()
     {

@@ -151,17 +151,17 @@ public class NPC : MonoBehaviour
             // last values.
             if (Mathf.Abs(movementDirection.y) > Mathf.Abs(movementDirection.x))
             {
-                animator.SetFloat("Horizontal", movementDirection.y);
-                animator.SetFloat("Vertical", 0);
+                animator.SetFloat("Horizontal", 0);
+                animator.SetFloat("Vertical", movementDirection.y);
             }
             else if (Mathf.Abs(movementDirection.x) > Mathf.Abs(movementDirection.y))
             {
-                animator.SetFloat("Horizontal", 0);
-                animator.SetFloat("Vertical", movementDirection.x);
+                animator.SetFloat("Horizontal", movementDirection.x);
+                animator.SetFloat("Vertical", 0);
             }
 
             // Update the position of the Rigidbody2D
-            rb.MovePosition(rb.position + movementDirection * moveSpeed * Time.fixedDeltaTime);
+            rb.MovePosition(rb.position + movementDirection * moveSpeed * Time.deltaTime);
         }
     }
 }

@@ -71,6 +71,7 @@ public class Player : NetworkBehaviour
         // Get player avatar
         PlayFabClientAPI.GetUserData(new GetUserDataRequest()
         {
+            PlayFabId = playfabId
         },
             result =>
             {

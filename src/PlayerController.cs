@@ -100,7 +100,7 @@ public class PlayerController : NetworkBehaviour
                 spriteChanger.PlayAnimation(0, 0, false, animationSpeed);
             }
 
-            rb.MovePosition(rb.position + movement * speed * Time.fixedDeltaTime);
+            rb.MovePosition(rb.position + movement * speed * Time.deltaTime);
         }
     }
 

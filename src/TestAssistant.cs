@@ -54,7 +54,7 @@ public class TestAssistant : MonoBehaviour
     {
         get
         {
-            return (ushort)Random.Range(_gamePortMin, _gamePortMax);
+            return (ushort)Random.Range(_gamePortMin, _gamePortMax + 1);
         }
     }
 

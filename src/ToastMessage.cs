@@ -20,6 +20,7 @@ public class ToastMessage : MonoBehaviour
 
     public void ShowToast(string message)
     {
+        StopAllCoroutines();
         // to avoid first frame flash
         textMesh.color = new Color(originalColor.r, originalColor.g, originalColor.b, 0f);
 

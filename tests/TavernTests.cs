@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -31,9 +32,11 @@ namespace Tests
         [Fact]
         public void LoginListsCreatesAndSelectsAvatarsAndPlayNeedsOne()
         {
-            string first = Run("frames 2\nclick PlayButton\ndump ErrorToast\ntype PromptInput a red knight\nclick GenerateButton\nwait\ndump Content\n");
+            string first = Run("frames 2\nclick PlayButton\ndump ErrorToast\nframes 60\nclick PlayButton\nframes 84\ndump ErrorToast\ntype PromptInput a red knight\nclick GenerateButton\nwait\ndump Content\n");
             Assert.Contains("Logged in", first);
             Assert.Contains("ErrorToast pos=(0, 0) text=\"Please create or select an avatar\"", first);
+            // A second toast stays for its own display time.
+            Assert.Equal("ErrorToast pos=(0, 0) text=\"Please create or select an avatar\"", Lines(first, "ErrorToast").Last());
             Assert.Contains("Avatar saved with ID: 1", first);
             Assert.Single(Lines(first, "AvatarButton(Clone)"));
 
@@ -45,7 +48,7 @@ namespace Tests
         [Fact]
         public void PlayerHasTheChosenAvatarAndNameWalksSprintsAndThePetFollows()
         {
-            string output = Tavern("hold RightArrow 30\ndump Player(Clone)\nhold UpArrow 7\ndump Player(Clone)\n" +
+            string output = Tavern("hold RightArrow 30\ndump Player(Clone)\ndump Pet(Clone)\nhold UpArrow 7\ndump Player(Clone)\n" +
                 "hold LeftShift+RightArrow 30\ndump Player(Clone)\nframes 300\ndump Pet(Clone)\n");
 
             string[] player = Lines(output, "Player(Clone)");
@@ -53,6 +56,7 @@ namespace Tests
             Assert.Matches(@"pos=\(2, 0.47\) sprite=1_9 box=\S+ \S+$", player[1]);
             Assert.Matches(@"pos=\(7, 0.47\) sprite=1_[678] box=\S+ \S+$", player[2]);
             Assert.Contains("usernameText pos=(7, 0.47) text=\"demo_user\"", output);
+            Assert.Contains("Pet(Clone) pos=(0.12, 0)", output);
             Assert.Matches(@"Pet\(Clone\) pos=\([1-7]\.", output);
         }
 
@@ -67,6 +71,21 @@ namespace Tests
             Assert.Equal(new[] { "Hand pos=(0, 0)", "Hand pos=(0, 0)", "Hand pos=(0, 0)", "Hand pos=(0, 0) rot=16", "Hand pos=(0, 0)" }, hand);
             Assert.Equal(4, sword.Length);
             Assert.DoesNotContain("ERROR", output);
+        }
+
+        [Fact]
+        public void EachPlayerTakesTheAvatarItsOwnUserSelected()
+        {
+            Run("frames 2\ntype PromptInput a blue mage\nclick GenerateButton\nwait\n" + ToTavern);
+
+            // demo_user plays avatar 2; the server sets up the player of another user, who chose avatar 1.
+            File.WriteAllText(playFabData, File.ReadAllText(playFabData).Replace("\"UserData\": {", "\"UserData\": { \"OTHER\": { \"SelectedAvatar\": \"1\" },"));
+            Environment.SetEnvironmentVariable("PLAYFAB_DATA", playFabData);
+            var player = UnityEngine.Object.FindObjectOfType<Player>();
+            player.Init("OTHER", "other");
+            for (int i = 0; i < 300 && !player.GetComponent<UnityEngine.SpriteRenderer>().sprite.name.StartsWith("1_"); i++) { UnityEngine.EngineLoop.Frame(); Thread.Sleep(10); }
+            Environment.SetEnvironmentVariable("PLAYFAB_DATA", null);
+            Assert.StartsWith("1_", player.GetComponent<UnityEngine.SpriteRenderer>().sprite.name);
         }
 
         [Fact]
@@ -105,7 +124,7 @@ namespace Tests
         public void NpcsTalkFollowStopAndKeepTheirOwnHistories()
         {
             string output = Tavern("dump NPC(Clone)#2\nclick TalkButton#1\ntype DialogueInput Good evening\nwait\ndump DialoguePanel\n" +
-                "type DialogueInput follow me\nwait\nframes 200\ndump NPC(Clone)#1\ntype DialogueInput stop here\nwait\n" +
+                "type DialogueInput follow me\nwait\nframes 30\ndump NPC(Clone)#1\nframes 30\ndump NPC(Clone)#1\nframes 140\ndump NPC(Clone)#1\ntype DialogueInput stop here\nwait\n" +
                 "click TalkButton#2\ntype DialogueInput Who are you?\nwait\nclick TalkButton#1\nframes 2\ndump Content\nclick FollowButton\nclick StopButton\n");
 
             Assert.Matches(@"NPC\(Clone\) pos=\(-2, 1\) sprite=npc\d_0\s+Name pos=\(-2, 1\) text=""<color=#f5b031>\w+</color>""", output);
@@ -114,6 +133,10 @@ namespace Tests
             Assert.Contains($"text=\"<color=#f5b031>{name}:</color> \"Good evening\", you say? Aye, traveller.\"", output);
             Assert.Contains("No requests", output);
             Assert.Matches(@"NPC\(Clone\) pos=\(0\.[0-3]\d*, 0\.\d+\)", output);
+            // A follower walks 1 unit a second: 0.5 in the 30 frames between two dumps.
+            var walked = Regex.Matches(output, @"NPC\(Clone\) pos=\(([\d.]+), ([\d.]+)\)").Take(2)
+                .Select(m => new UnityEngine.Vector2(float.Parse(m.Groups[1].Value), float.Parse(m.Groups[2].Value))).ToArray();
+            Assert.InRange(UnityEngine.Vector2.Distance(walked[0], walked[1]), 0.48f, 0.52f);
             Assert.Equal(new[] { "following: True", "following: False", "following: True", "following: False" }, Lines(output, "following"));
             string[] messages = Lines(output, "Message(Clone)").TakeLast(8).ToArray();
             Assert.All(messages.Take(6), m => Assert.DoesNotContain("[inactive]", m));

@@ -33,6 +33,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
+        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this);
         public static void print(object message) => Debug.Log(message);
     }
 }

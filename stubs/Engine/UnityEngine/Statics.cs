@@ -65,7 +65,7 @@ namespace UnityEngine
     {
         internal static double now;
         public static float deltaTime => 1f / 60;
-        public static float fixedDeltaTime => 1f / 60;
+        public static float fixedDeltaTime => 0.02f;
         public static float time => (float)now;
     }
 
