@@ -964,7 +964,7 @@ public class TilePlacement : IBiome
                 {
                     if (i > 0 && j > 0 && i < data.forest.Size - 1 && j < data.forest.Size - 1)
                     {
-                        if (waterGrid[_id][i - 1][j] == 0) // r1
+                        if (waterGrid[_id][i - 1][j] == 0 && !props.Contains(new Vector3Int(i - 1, j, 0))) // r1
                         {
                             float rand = Random.Range(0f, 1f);
 
@@ -981,7 +981,7 @@ public class TilePlacement : IBiome
                             }
                         }
 
-                        if (waterGrid[_id][i + 1][j] == 0) // r2
+                        if (waterGrid[_id][i + 1][j] == 0 && !props.Contains(new Vector3Int(i + 1, j, 0))) // r2
                         {
                             float rand = Random.Range(0f, 1f);
 
@@ -998,7 +998,7 @@ public class TilePlacement : IBiome
                             }
                         }
 
-                        if (waterGrid[_id][i][j - 1] == 0) // r3
+                        if (waterGrid[_id][i][j - 1] == 0 && !props.Contains(new Vector3Int(i, j - 1, 0))) // r3
                         {
                             float rand = Random.Range(0f, 1f);
 
@@ -1015,7 +1015,7 @@ public class TilePlacement : IBiome
                             }
                         }
 
-                        if (waterGrid[_id][i][j + 1] == 0) // r4
+                        if (waterGrid[_id][i][j + 1] == 0 && !props.Contains(new Vector3Int(i, j + 1, 0))) // r4
                         {
                             float rand = Random.Range(0f, 1f);
 
