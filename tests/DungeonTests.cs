@@ -103,7 +103,7 @@ namespace Tests
             var generator = new DungeonGenerator();
             Dungeon a = generator.Generate(new DungeonArgs { seed = "s-0-0" }), b = generator.Generate(new DungeonArgs { seed = "s-1" });
 
-            generator.ConnnectDungeons(a, b, dir);
+            generator.ConnectDungeons(a, b, dir);
 
             var door = Enumerable.Range(0, a.height * a.width).Select(i => (r: i / a.width, c: i % a.width)).Where(p => a.layers.tiles[p.r, p.c] == code).ToList();
             Assert.Equal(a.corridorWidth, door.Count);

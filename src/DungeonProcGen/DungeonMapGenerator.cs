@@ -60,14 +60,12 @@ namespace DungeonProcGen
 
 		void InitDungeonFromSemantic() {
 			SemanticDB.Instance.GetImage("dungeon", "tile", (obj) => {
-				string true__base64 = obj.image_data;
+				string base64 = obj.image_data;
 
-				if (!string.IsNullOrEmpty(true__base64)) {
-					string defaultBase64 = "data:image/png;base64,";
+				if (!string.IsNullOrEmpty(base64)) {
+					base64 = base64.Substring(ConstantVars.B64_STR.Length);
 
-					true__base64 = true__base64.Substring(defaultBase64.Length);
-
-					byte[] bytes = Convert.FromBase64String(true__base64);
+					byte[] bytes = Convert.FromBase64String(base64);
 
 					Texture2D texture = new Texture2D(16, 16);
 					texture.LoadImage(bytes);
@@ -77,7 +75,7 @@ namespace DungeonProcGen
 					tile.sprite = sprite;
 
 					for (int i = 0; i < groundTiles.Count; i++) {
-						groundTilemap.SetTile(groundTiles[i], (TileBase)tile);
+						groundTilemap.SetTile(groundTiles[i], tile);
 					}
 				}
 			});
@@ -94,14 +92,12 @@ namespace DungeonProcGen
 				string itemStr = items[UnityEngine.Random.Range(0, items.Length)];
 
 				SemanticDB.Instance.GetImage("dungeon", itemStr, (obj) => {
-					string true__base64 = obj.image_data;
+					string base64 = obj.image_data;
 
-					if (!string.IsNullOrEmpty(true__base64)) {
-						string defaultBase64 = "data:image/png;base64,";
+					if (!string.IsNullOrEmpty(base64)) {
+						base64 = base64.Substring(ConstantVars.B64_STR.Length);
 
-						true__base64 = true__base64.Substring(defaultBase64.Length);
-
-						byte[] bytes = Convert.FromBase64String(true__base64);
+						byte[] bytes = Convert.FromBase64String(base64);
 
 						Texture2D texture = new Texture2D(16, 16);
 						texture.LoadImage(bytes);
@@ -130,10 +126,10 @@ namespace DungeonProcGen
 						DrawProps(currentDungeon.northDungeon);
 						DrawMonsters(currentDungeon.northDungeon);
 
-						dungeonGenerator.ConnnectDungeons(currentDungeon, currentDungeon.northDungeon, 2);
+						dungeonGenerator.ConnectDungeons(currentDungeon, currentDungeon.northDungeon, 2);
 					} else {
 						if (!currentDungeon.isNorthConnected) {
-							dungeonGenerator.ConnnectDungeons(currentDungeon, currentDungeon.northDungeon, 2);
+							dungeonGenerator.ConnectDungeons(currentDungeon, currentDungeon.northDungeon, 2);
 						}
 					}
 
@@ -150,10 +146,10 @@ namespace DungeonProcGen
 						DrawProps(currentDungeon.southDungeon);
 						DrawMonsters(currentDungeon.southDungeon);
 
-						dungeonGenerator.ConnnectDungeons(currentDungeon, currentDungeon.southDungeon, 4 * 16);
+						dungeonGenerator.ConnectDungeons(currentDungeon, currentDungeon.southDungeon, 64);
 					} else {
 						if (!currentDungeon.isSouthConnected) {
-							dungeonGenerator.ConnnectDungeons(currentDungeon, currentDungeon.southDungeon, 4 * 16);
+							dungeonGenerator.ConnectDungeons(currentDungeon, currentDungeon.southDungeon, 64);
 						}
 					}
 
@@ -170,10 +166,10 @@ namespace DungeonProcGen
 						DrawProps(currentDungeon.westDungeon);
 						DrawMonsters(currentDungeon.westDungeon);
 						
-						dungeonGenerator.ConnnectDungeons(currentDungeon, currentDungeon.westDungeon, 8);
+						dungeonGenerator.ConnectDungeons(currentDungeon, currentDungeon.westDungeon, 8);
 					} else {
 						if (!currentDungeon.isWestConnected) {
-							dungeonGenerator.ConnnectDungeons(currentDungeon, currentDungeon.westDungeon, 8);
+							dungeonGenerator.ConnectDungeons(currentDungeon, currentDungeon.westDungeon, 8);
 						}
 					}
 
@@ -190,10 +186,10 @@ namespace DungeonProcGen
 						DrawProps(currentDungeon.eastDungeon);
 						DrawMonsters(currentDungeon.eastDungeon);
 
-						dungeonGenerator.ConnnectDungeons(currentDungeon, currentDungeon.eastDungeon, 16);
+						dungeonGenerator.ConnectDungeons(currentDungeon, currentDungeon.eastDungeon, 16);
 					} else {
 						if (!currentDungeon.isEastConnected) {
-							dungeonGenerator.ConnnectDungeons(currentDungeon, currentDungeon.eastDungeon, 16);
+							dungeonGenerator.ConnectDungeons(currentDungeon, currentDungeon.eastDungeon, 16);
 						}
 					}
 					
@@ -456,7 +452,7 @@ namespace DungeonProcGen
 
 						if (!isSetPlayerPosition) {
 							if (dungeon.layers.props[row, col] == 21) {
-								if (!!player) {
+								if (player) {
 									player.transform.position = position;
 									isSetPlayerPosition = true;
 								}

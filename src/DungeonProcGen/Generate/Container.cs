@@ -11,10 +11,7 @@ namespace DungeonProcGen.Generate
 
 		// Constructor
 		public Container (int x, int y, int width, int height) : base(x, y, width, height) {
-			System.Guid guid = System.Guid.NewGuid();
-			string guidString = guid.ToString();
-
-			id = guidString;
+			id = System.Guid.NewGuid().ToString();
 		}
 	}
 }

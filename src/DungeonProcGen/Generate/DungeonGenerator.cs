@@ -77,7 +77,7 @@ namespace DungeonProcGen.Generate
 		}
 
 		// Open a door between neighbour dungeons, dir from a: N 2, W 8, E 16, S 64
-		public void ConnnectDungeons (Dungeon a, Dungeon b, int dir) {
+		public void ConnectDungeons (Dungeon a, Dungeon b, int dir) {
 			bool vertical = dir == 2 || dir == 64;
 			int length = vertical ? a.width : a.height;
 			int aEdge = dir == 2 || dir == 8 ? 0 : length - 1;
