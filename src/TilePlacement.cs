@@ -82,11 +82,11 @@ public class TilePlacement : IBiome
 
     public BiomeData SaveBiome()
     {
-        PropData[] props_ = new PropData[props["0,0"].Count];
+        PropData[] savedProps = new PropData[props["0,0"].Count];
 
-        for (int i = 0; i < props_.Length; i++)
+        for (int i = 0; i < savedProps.Length; i++)
         {
-            props_[i] = props["0,0"][i];
+            savedProps[i] = props["0,0"][i];
         }
 
         BiomeData biomeData = new BiomeData()
@@ -94,7 +94,7 @@ public class TilePlacement : IBiome
             data = this.getForest.data,
             tileGrid = baseGrid["0,0"],
             colliderGrid = colliderGrid["0,0"],
-            props = props_
+            props = savedProps
         };
 
         return biomeData;
@@ -107,7 +107,7 @@ public class TilePlacement : IBiome
         
         this.getForest.data = data.data;
         
-        string id = $"0,0";
+        string id = "0,0";
 
         foreach (var pool in getObjectPools())
         {
@@ -142,12 +142,12 @@ public class TilePlacement : IBiome
                     dirtGrid[id][x][y] = data.tileGrid[x, y] == 2 ? 1 : 0;
                     waterGrid[id][x][y] = data.tileGrid[x, y] == 3 ? 1 : 0;
                     
-                    int id2 = data.data.grassTileId;
+                    int tileId = data.data.grassTileId;
                     
-                    if (dirtGrid[id][x][y] == 1) id2 = this.data.forest.data.dirtTileId;
-                    else if (waterGrid[id][x][y] == 1) id2 = this.data.forest.data.waterTileId;
+                    if (dirtGrid[id][x][y] == 1) tileId = this.data.forest.data.dirtTileId;
+                    else if (waterGrid[id][x][y] == 1) tileId = this.data.forest.data.waterTileId;
                         
-                    TileBase tb = data.colliderGrid[x, y] ? getTileCollider(id2) : getTile(id2);
+                    TileBase tb = data.colliderGrid[x, y] ? getTileCollider(tileId) : getTile(tileId);
                         
                     baseMap.SetTile(new Vector3Int(x, y, 0), tb);
                 }
@@ -198,13 +198,13 @@ public class TilePlacement : IBiome
                         {
                             string imageData = spriteData.data;
 
-                            imageData = imageData.Substring(22);
+                            imageData = imageData.Substring(ConstantVars.B64_COUNT);
                             
-                            byte[] dataG = Convert.FromBase64String(imageData);
+                            byte[] imageBytes = Convert.FromBase64String(imageData);
 
                             Texture2D tex = new Texture2D(spriteData.width, spriteData.height);
 
-                            tex.LoadImage(dataG);
+                            tex.LoadImage(imageBytes);
 
                             rend.sprite = Sprite.Create(tex, new Rect(0.0f, 0.0f, tex.width, tex.height),
                                 new Vector2(0.5f, 0.5f));
@@ -258,13 +258,13 @@ public class TilePlacement : IBiome
                         {
                             string imageData = spriteData.data;
 
-                            imageData = imageData.Substring(22);
+                            imageData = imageData.Substring(ConstantVars.B64_COUNT);
                             
-                            byte[] dataG = Convert.FromBase64String(imageData);
+                            byte[] imageBytes = Convert.FromBase64String(imageData);
 
                             Texture2D tex = new Texture2D(obj.rend.sprite.texture.width, obj.rend.sprite.texture.height);
 
-                            tex.LoadImage(dataG);
+                            tex.LoadImage(imageBytes);
 
                             obj.rend.sprite = Sprite.Create(tex, new Rect(0.0f, 0.0f, tex.width, tex.height),
                                 new Vector2(0.5f, 0.5f));
@@ -477,11 +477,11 @@ public class TilePlacement : IBiome
         
         for (int i = 0; i < generatedMaps.Count; i++)
         {
-            string mapIdd = generatedMaps[i];
+            string mapId = generatedMaps[i];
 
             for (int j = 0; j < _maps.Count; j++)
             {
-                if (_maps[j].mapId == mapIdd)
+                if (_maps[j].mapId == mapId)
                 {
                     generatedMapsGrid.Add(_maps[j]);
                     
@@ -496,20 +496,20 @@ public class TilePlacement : IBiome
             generatedMapsGrid[i].startY = generatedMapsGrid[i].j * data.forest.Size;
         }
         
-        MapGrid m = null;
+        MapGrid currentMap = null;
 
         for (int i = 0; i < generatedMapsGrid.Count; i++)
         {
             if (x >= generatedMapsGrid[i].startX && x < generatedMapsGrid[i].startX + RealForestSize &&
                 y >= generatedMapsGrid[i].startY && y < generatedMapsGrid[i].startY + RealForestSize)
             {
-                m = generatedMapsGrid[i];
+                currentMap = generatedMapsGrid[i];
                 
                 break;
             }
         }
         
-        if (m == null)
+        if (currentMap == null)
         {
             for (int i = 0; i < _maps.Count; i++)
             {
@@ -535,25 +535,25 @@ public class TilePlacement : IBiome
         }
         else
         {
-            if (x <= m.startX + 2)
+            if (x <= currentMap.startX + 2)
             {
-                newStartX = m.i * data.forest.Size - data.forest.Size;
-                newStartY = m.j * ForestSize;
+                newStartX = currentMap.i * data.forest.Size - data.forest.Size;
+                newStartY = currentMap.j * ForestSize;
             }
-            else if (x >= m.startX + RealForestSize - 2)
+            else if (x >= currentMap.startX + RealForestSize - 2)
             {
-                newStartX = m.i * data.forest.Size + data.forest.Size;
-                newStartY = m.j * ForestSize;
+                newStartX = currentMap.i * data.forest.Size + data.forest.Size;
+                newStartY = currentMap.j * ForestSize;
             }
-            else if (y <= m.startY + 2)
+            else if (y <= currentMap.startY + 2)
             {
-                newStartX = m.i * data.forest.Size;
-                newStartY = m.j * ForestSize - data.forest.Size;
+                newStartX = currentMap.i * data.forest.Size;
+                newStartY = currentMap.j * ForestSize - data.forest.Size;
             }
-            else if (y >= m.startY + RealForestSize - 2)
+            else if (y >= currentMap.startY + RealForestSize - 2)
             {
-                newStartX = m.i * data.forest.Size;
-                newStartY = m.j * ForestSize + data.forest.Size;
+                newStartX = currentMap.i * data.forest.Size;
+                newStartY = currentMap.j * ForestSize + data.forest.Size;
             }  
             
             if (newStartX != int.MinValue && newStartY != int.MinValue)
@@ -644,7 +644,7 @@ public class TilePlacement : IBiome
 
     public void SetProp(string objId, float x, float y, int layer, bool addCollider, string customSpriteId)
     {
-        string id = $"0,0";
+        string id = "0,0";
         
         objId = objId.GetCleanName();
         
@@ -662,8 +662,7 @@ public class TilePlacement : IBiome
 
         List<List<int>> perlin1 = data.forest.noiseMap.getGrid();
         
-        Perlin pp = new Perlin(data.forest.Size, data.forest.data.secondLayerNoiseVariability, Random.Range(.1f, 100f), startX, startY);
-        List<List<int>> perlin2 = pp.getGrid();
+        List<List<int>> perlin2 = new Perlin(data.forest.Size, data.forest.data.secondLayerNoiseVariability, Random.Range(.1f, 100f), startX, startY).getGrid();
 
         return (perlin1, perlin2);
     }
@@ -681,15 +680,15 @@ public class TilePlacement : IBiome
 
         GameObject parent = GameObject.Instantiate(data.prefab, layout.transform);
 
-        Tilemap m = parent.GetComponent<Tilemap>();
+        Tilemap tilemap = parent.GetComponent<Tilemap>();
                 
-        m.GetComponent<TilemapRenderer>().sortingOrder = 0;
+        tilemap.GetComponent<TilemapRenderer>().sortingOrder = 0;
                 
-        m.transform.position = new Vector3(0, 0, 0);
+        tilemap.transform.position = new Vector3(0, 0, 0);
 
-        m.name = "Layer " + 0;
+        tilemap.name = "Layer " + 0;
                 
-        baseMap = m;
+        baseMap = tilemap;
     }
 
     private void SpawnBaseGrid(List<List<int>> perlin, int startX, int startY, string _id)
@@ -747,10 +746,9 @@ public class TilePlacement : IBiome
         float cr = Random.Range(0f, 1f);
         if (cr < data.forest.data.lakesProbability)
         {
-            Perlin pp = new Perlin(data.forest.Size, 5, Random.Range(16f, 21f), startX, startY);
-            List<List<int>> perlin = pp.getGrid();
+            List<List<int>> perlin = new Perlin(data.forest.Size, 5, Random.Range(16f, 21f), startX, startY).getGrid();
             
-            TileBase tb_ = getTileCollider(data.forest.data.waterTileId);
+            TileBase waterTile = getTileCollider(data.forest.data.waterTileId);
 
             for (int i2 = 0; i2 < data.forest.Size; i2++)
             {
@@ -764,7 +762,7 @@ public class TilePlacement : IBiome
 
                         baseGrid[_id][i2, j2] = 3;
 
-                        baseMap.SetTile(new Vector3Int(i2 + startX, j2 + startY, 0), tb_);
+                        baseMap.SetTile(new Vector3Int(i2 + startX, j2 + startY, 0), waterTile);
                     }
                 }
             }
@@ -830,11 +828,11 @@ public class TilePlacement : IBiome
                             dirtGrid[_id][i][j] = 0;
                             waterGrid[_id][i][j] = 0;
 
-                            TileBase tb_ = getTile(data.forest.data.grassTileId);
+                            TileBase grassTile = getTile(data.forest.data.grassTileId);
 
                             baseGrid[_id][i, j] = 1;
                             
-                            baseMap.SetTile(new Vector3Int(i + startX, j + startY, 0), tb_);
+                            baseMap.SetTile(new Vector3Int(i + startX, j + startY, 0), grassTile);
                         }
                     }
                 }
@@ -1059,13 +1057,13 @@ public class TilePlacement : IBiome
                 if (props.Contains(v) || trees.Contains(v))
                     continue;
 
-                int cellId0 = tPerlin[i][j];
+                int cellId = tPerlin[i][j];
                 
                 float ra = Random.Range(0f, 1f);
 
                 if (ra < data.forest.data.generalProp_Probability)
                 {
-                    if (data.forest.noiseIdIsTree(cellId0))
+                    if (data.forest.noiseIdIsTree(cellId))
                     {
                         trees.Add(v);
                         props.Add(v);
@@ -1132,9 +1130,9 @@ public class TilePlacement : IBiome
                     if (props.Contains(v) || trees.Contains(v))
                         continue;
 
-                    int cellId0 = tPerlin[x2][y2];
+                    int cellId = tPerlin[x2][y2];
 
-                    if (data.forest.noiseIdIsTree(cellId0))
+                    if (data.forest.noiseIdIsTree(cellId))
                     {
                         trees.Add(v);
                         props.Add(v);
@@ -1582,7 +1580,7 @@ public class TilePlacement : IBiome
         
         generatedMaps.Add(_id);
 
-        var pp_ = CreatePerlin(startX, startY);
+        var noiseGrids = CreatePerlin(startX, startY);
 
         SpawnBaseLayer();
 
@@ -1590,7 +1588,7 @@ public class TilePlacement : IBiome
         dirtGrid[_id] = new List<List<int>>();
         waterGrid[_id] = new List<List<int>>();
 
-        SpawnBaseGrid(pp_.Item1, startX, startY, _id);
+        SpawnBaseGrid(noiseGrids.Item1, startX, startY, _id);
 
         if (ArgumentReader.Instance && ArgumentReader.Instance.MakeEmpty)
         {
@@ -1607,10 +1605,10 @@ public class TilePlacement : IBiome
 
         props = AddPropsAroundLakes(props, startX, startY, _id);
 
-        var returnedE = AddTrees(startX, startY, _id, props, pp_.Item2);
+        var propsAndTrees = AddTrees(startX, startY, _id, props, noiseGrids.Item2);
 
-        props = returnedE.Item1;
-        var trees = returnedE.Item2;
+        props = propsAndTrees.Item1;
+        var trees = propsAndTrees.Item2;
 
         props = SpawnFlowerAndGrass(startX, startY, _id, props);
 
@@ -1772,15 +1770,15 @@ public class TilePlacement : IBiome
     
     public void SetPropSprite(string name, float x, float y, Sprite sprite)
     {
-        string id = $"0,0";
+        string id = "0,0";
 
         for (int i = 0; i < objects[id].Count; i++)
         {
-            bool r = objects[id][i].transform.position.x == x;
-            bool r2 = objects[id][i].transform.position.y == y;
-            bool r3 = objects[id][i].GetCleanName() == name;
+            bool sameX = objects[id][i].transform.position.x == x;
+            bool sameY = objects[id][i].transform.position.y == y;
+            bool sameName = objects[id][i].GetCleanName() == name;
 
-            if (r && r2 && r3)
+            if (sameX && sameY && sameName)
             {
                 objects[id][i].GetComponent<SpriteRenderer>().sprite = sprite;
                 return;
@@ -1790,15 +1788,15 @@ public class TilePlacement : IBiome
 
     public Sprite GetOldTexture(string name, float x, float y)
     {
-        string id = $"0,0";
+        string id = "0,0";
 
         for (int i = 0; i < objects[id].Count; i++)
         {
-            bool r = objects[id][i].transform.position.x == x;
-            bool r2 = objects[id][i].transform.position.y == y;
-            bool r3 = objects[id][i].GetCleanName() == name;
+            bool sameX = objects[id][i].transform.position.x == x;
+            bool sameY = objects[id][i].transform.position.y == y;
+            bool sameName = objects[id][i].GetCleanName() == name;
 
-            if (r && r2 && r3)
+            if (sameX && sameY && sameName)
             {
                 return objects[id][i].GetComponent<SpriteRenderer>().sprite;
             }
@@ -1958,7 +1956,7 @@ public class TilePlacement : IBiome
     {
         bool isFree = true;
                     
-        if (!props["0,0"].Exists(p => Mathf.FloorToInt(p.loc.Item1 / 0.16f) == mapX && Mathf.FloorToInt(p.loc.Item2 / 0.16f) == mapY))
+        if (!props["0,0"].Exists(p => Mathf.FloorToInt(p.loc.Item1 / ConstantVars.TILE_SIZE) == mapX && Mathf.FloorToInt(p.loc.Item2 / ConstantVars.TILE_SIZE) == mapY))
         {
             isFree = false;
         }
@@ -1968,7 +1966,7 @@ public class TilePlacement : IBiome
             return false;
         }
                     
-        if (baseGrid["0,0"][Mathf.FloorToInt(mapX), Mathf.FloorToInt(mapY)] != 0)
+        if (baseGrid["0,0"][mapX, mapY] != 0)
         {
             return false;
         }
