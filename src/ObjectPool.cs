@@ -36,9 +36,9 @@ public class ObjectPool
         {
             for (int i = 0; i < data.amountPool; i++)
             {
-                ObjPoolData.ObjectToPool AiObject = data.objectsToPool[UnityEngine.Random.Range(0, data.objectsToPool.Length)];
+                ObjPoolData.ObjectToPool objectToPool = data.objectsToPool[UnityEngine.Random.Range(0, data.objectsToPool.Length)];
 
-                GameObject go = UnityEngine.Object.Instantiate(AiObject.obj);
+                GameObject go = UnityEngine.Object.Instantiate(objectToPool.obj);
 
                 go.SetActive(false);
 
@@ -49,7 +49,7 @@ public class ObjectPool
 
                 go.GetComponent<Prop>().pool = this;
 
-                pooledObjects.Add(new PooledObject { obj = go, rend = spriteRenderer, offset = AiObject.offset });
+                pooledObjects.Add(new PooledObject { obj = go, rend = spriteRenderer, offset = objectToPool.offset });
             }
         }
     }
@@ -72,12 +72,12 @@ public class ObjectPool
         var callback = new PipelineRequester.LoadImageCallback((TextureObject[] textures, string[] b64Strings) =>
         {
             this.textures = textures;
-            int textIndex = UnityEngine.Random.Range(0, textures.Length);
-            if (textures[textIndex] == null) return;
+            int textureIndex = UnityEngine.Random.Range(0, textures.Length);
+            if (textures[textureIndex] == null) return;
 
             if (pooledObjects.Count > 0)
             {
-                AIDB.Instance.SaveSprite("1234", b64Strings[textIndex], 1, pooledObjects[0].rend.sprite.texture.width, pooledObjects[0].rend.sprite.texture.height, pooledObjects[0].obj.GetCleanName(), "1", (spriteId) =>
+                AIDB.Instance.SaveSprite("1234", b64Strings[textureIndex], 1, pooledObjects[0].rend.sprite.texture.width, pooledObjects[0].rend.sprite.texture.height, pooledObjects[0].obj.GetCleanName(), "1", (spriteId) =>
                 {
                     for (int i = 0; i < pooledObjects.Count; i++)
                     {
@@ -86,13 +86,12 @@ public class ObjectPool
                             pooledObjects[i].rend = pooledObjects[i].obj.GetComponentInChildren<SpriteRenderer>();
 
 
-                        Texture2D texture = textures[textIndex].texture;
+                        Texture2D texture = textures[textureIndex].texture;
                         Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 
                         pooledObjects[i].rend.sprite = sprite;
 
-                        int _i = i;
-                        ((TilePlacement)WorldBuilder.Instance.CurrentBiome).SetCustomSpriteId(pooledObjects[_i].obj.name.Replace("(Clone)", "").Trim(), pooledObjects[_i].obj.transform.position.x, pooledObjects[_i].obj.transform.position.y, spriteId.id);
+                        ((TilePlacement)WorldBuilder.Instance.CurrentBiome).SetCustomSpriteId(pooledObjects[i].obj.name.Replace("(Clone)", "").Trim(), pooledObjects[i].obj.transform.position.x, pooledObjects[i].obj.transform.position.y, spriteId.id);
                     }
                 });
             }
@@ -101,13 +100,13 @@ public class ObjectPool
                 GameObject template = data.objectsToPool[0].obj;
                 SpriteRenderer templateRenderer = template.GetComponentInChildren<SpriteRenderer>();
 
-                AIDB.Instance.SaveSprite("1234", b64Strings[textIndex], 1, templateRenderer.sprite.texture.width, templateRenderer.sprite.texture.height, template.GetCleanName(), "1", (spriteId) =>
+                AIDB.Instance.SaveSprite("1234", b64Strings[textureIndex], 1, templateRenderer.sprite.texture.width, templateRenderer.sprite.texture.height, template.GetCleanName(), "1", (spriteId) =>
                 {
                     for (int i = 0; i < data.amountPool; i++)
                     {
-                        ObjPoolData.ObjectToPool AiObject = data.objectsToPool[UnityEngine.Random.Range(0, data.objectsToPool.Length)];
+                        ObjPoolData.ObjectToPool objectToPool = data.objectsToPool[UnityEngine.Random.Range(0, data.objectsToPool.Length)];
 
-                        GameObject go = UnityEngine.Object.Instantiate(AiObject.obj);
+                        GameObject go = UnityEngine.Object.Instantiate(objectToPool.obj);
                         go.GetComponent<Prop>().pool = this;
 
                         go.SetActive(false);
@@ -118,15 +117,14 @@ public class ObjectPool
                             spriteRenderer = go.GetComponentInChildren<SpriteRenderer>();
 
 
-                        Texture2D texture = textures[textIndex].texture;
+                        Texture2D texture = textures[textureIndex].texture;
                         Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 
                         spriteRenderer.sprite = sprite;
 
-                        pooledObjects.Add(new PooledObject { obj = go, rend = spriteRenderer, offset = AiObject.offset });
+                        pooledObjects.Add(new PooledObject { obj = go, rend = spriteRenderer, offset = objectToPool.offset });
 
-                        int _i = i;
-                        ((TilePlacement)WorldBuilder.Instance.CurrentBiome).SetCustomSpriteId(pooledObjects[_i].obj.name.Replace("(Clone)", "").Trim(), pooledObjects[_i].obj.transform.position.x, pooledObjects[_i].obj.transform.position.y, spriteId.id);
+                        ((TilePlacement)WorldBuilder.Instance.CurrentBiome).SetCustomSpriteId(pooledObjects[i].obj.name.Replace("(Clone)", "").Trim(), pooledObjects[i].obj.transform.position.x, pooledObjects[i].obj.transform.position.y, spriteId.id);
                     }
                 });
             }
@@ -150,9 +148,9 @@ public class ObjectPool
             return pooledObjects[lastIndex];
         else
         {
-            ObjPoolData.ObjectToPool AiObject = data.objectsToPool[UnityEngine.Random.Range(0, data.objectsToPool.Length)];
+            ObjPoolData.ObjectToPool objectToPool = data.objectsToPool[UnityEngine.Random.Range(0, data.objectsToPool.Length)];
 
-            GameObject go = UnityEngine.Object.Instantiate(AiObject.obj);
+            GameObject go = UnityEngine.Object.Instantiate(objectToPool.obj);
             go.GetComponent<Prop>().pool = this;
 
             var spriteRenderer = go.GetComponent<SpriteRenderer>();
@@ -172,7 +170,7 @@ public class ObjectPool
                 spriteRenderer.sprite = sprite;
             }
 
-            newPooledObject = new PooledObject { obj = go, rend = spriteRenderer, offset = AiObject.offset };
+            newPooledObject = new PooledObject { obj = go, rend = spriteRenderer, offset = objectToPool.offset };
 
             pooledObjects.Add(newPooledObject);
 

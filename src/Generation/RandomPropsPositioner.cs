@@ -31,16 +31,16 @@ namespace Generation
 			WorldCellModel[] forbiddenPlacementTiles = GridModel.Cells.Where((cell) => cell.PreventsPropsPlacement).ToArray();
 			WorldCellModel[] gridLockedTiles = GridModel.Cells.Where(cell => cell.Positionable.IsGridLocked).ToArray();
 
-			WorldCellModel[] gridLockedTilesSortedAlphabetically = gridLockedTiles.OrderBy(cell => cell.Positionable.Position.x).ThenBy(cell => cell.Positionable.Position.y).ToArray();
-			Vector2 lowerLeftConerPosition = gridLockedTilesSortedAlphabetically.First().Positionable.Position;
-			Vector2 upperRightCornerPosition = gridLockedTilesSortedAlphabetically.Last().Positionable.Position;
+			WorldCellModel[] gridLockedTilesSortedByPosition = gridLockedTiles.OrderBy(cell => cell.Positionable.Position.x).ThenBy(cell => cell.Positionable.Position.y).ToArray();
+			Vector2 lowerLeftCornerPosition = gridLockedTilesSortedByPosition.First().Positionable.Position;
+			Vector2 upperRightCornerPosition = gridLockedTilesSortedByPosition.Last().Positionable.Position;
 
 			List<CellItem> itemsToBeUsed = AvailableObjects.GetRandomItems(MaxAmountOfObjects);
 			List<WorldCellModel> dataItems = new List<WorldCellModel>(itemsToBeUsed.Count);
 			
 			for (int i = 0; i < itemsToBeUsed.Count; i++)
 			{
-				Vector2 randomPosition = Vector2Extensions.Random(lowerLeftConerPosition, upperRightCornerPosition);
+				Vector2 randomPosition = Vector2Extensions.Random(lowerLeftCornerPosition, upperRightCornerPosition);
 
 				bool forbidPlacement = forbiddenPlacementTiles.Any(cell => Vector2.Distance(cell.Positionable.Position, randomPosition) < 1);
 				if(forbidPlacement)
