@@ -36,7 +36,7 @@ public class MouseEditor : MonoBehaviour
 
     public List<EditObjectData> getBiomeObjects => PipelineRequester.Instance.GetAllObjects;
 
-    private bool IsForest => SceneBiomeInfo.Instance.get == SceneBiome.Forest;
+    private bool IsForest => SceneBiomeInfo.Instance.Biome == SceneBiome.Forest;
 
     public Tilemap tilemap
     {

@@ -15,7 +15,7 @@ public class SceneBiomeInfo : MonoBehaviour
 
     }
 
-    public SceneBiome get
+    public SceneBiome Biome
     {
         get
         {

@@ -257,13 +257,13 @@ public class SyncEditing : NetworkBehaviour
     void HandleSpawnTile(int tileId, int x, int y, bool addCollider)
     {
         TilePlacement biome = WorldBuilder.Instance ? (TilePlacement)WorldBuilder.Instance.CurrentBiome : null;
-        TileBase tile = SceneBiomeInfo.Instance.get == SceneBiome.Forest
+        TileBase tile = SceneBiomeInfo.Instance.Biome == SceneBiome.Forest
             ? (addCollider ? biome.getTileCollider(tileId) : biome.getTile(tileId))
             : DungeonMapGenerator.Instance.getTestTile;
         MouseEditor.Instance.tilemap.SetTile(new Vector3Int(x, y, 0), tile);
         MouseEditor.Instance.SetPrevTile(tile);
 
-        if (SceneBiomeInfo.Instance.get == SceneBiome.Forest)
+        if (SceneBiomeInfo.Instance.Biome == SceneBiome.Forest)
         {
             biome.SetTile(tileId, x, y, addCollider);
         }
@@ -274,7 +274,7 @@ public class SyncEditing : NetworkBehaviour
         MouseEditor.Instance.tilemap.SetTile(new Vector3Int(x, y, 0), null);
         MouseEditor.Instance.SetPrevTile(null);
 
-        if (SceneBiomeInfo.Instance.get == SceneBiome.Forest)
+        if (SceneBiomeInfo.Instance.Biome == SceneBiome.Forest)
         {
             ((TilePlacement)WorldBuilder.Instance.CurrentBiome).SetTile(-1, x, y, false);
         }
@@ -310,7 +310,7 @@ public class SyncEditing : NetworkBehaviour
             });
         }
 
-        if (SceneBiomeInfo.Instance.get == SceneBiome.Forest)
+        if (SceneBiomeInfo.Instance.Biome == SceneBiome.Forest)
         {
             var propUnderPerson = g.tag == "flower" || g.tag == "grass" ||
                                   g.tag == "mashroom"
@@ -329,7 +329,7 @@ public class SyncEditing : NetworkBehaviour
 
     void HandleDeleteProp(string name, float x, float y)
     {
-        if (SceneBiomeInfo.Instance.get == SceneBiome.Forest)
+        if (SceneBiomeInfo.Instance.Biome == SceneBiome.Forest)
         {
             ((TilePlacement)WorldBuilder.Instance.CurrentBiome).RemoveProp(name, x, y);
         }
@@ -371,7 +371,7 @@ public class SyncEditing : NetworkBehaviour
 
     void HandleMassPlaceTile(int tileId, bool addCollider)
     {
-        var isForest = SceneBiomeInfo.Instance.get == SceneBiome.Forest;
+        var isForest = SceneBiomeInfo.Instance.Biome == SceneBiome.Forest;
         TilePlacement biome = (TilePlacement)WorldBuilder.Instance.CurrentBiome;
         TileBase tile = addCollider ? biome.getTileCollider(tileId) : biome.getTile(tileId);
         MouseEditor.Instance.SetPrevTile(tile);
