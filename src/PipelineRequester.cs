@@ -21,7 +21,7 @@ public class PipelineRequester : MonoBehaviour
     [SerializeField] private int maxCount;
     [SerializeField] private GameObject buttonPrefab;
     private bool generatingNow = false;
-    private List<int> generatedIs = new List<int>();
+    private List<int> generatedPoolIndices = new List<int>();
 
     public IBiome CurrentBiome { get; set; }
 
@@ -48,14 +48,14 @@ public class PipelineRequester : MonoBehaviour
         get {
             List<EditObjectData> datas = new List<EditObjectData>();
             for (int i = 0; i < objectPools.Count; i++) {
-                var o = objectPools[i].getObjects;
-                for (int j = 0; j < o.Length; j++)
+                var poolObjects = objectPools[i].getObjects;
+                for (int j = 0; j < poolObjects.Length; j++)
                     datas.Add(new EditObjectData {
-                        sprite = o[j].obj.GetComponent<SpriteRenderer>().sprite,
+                        sprite = poolObjects[j].obj.GetComponent<SpriteRenderer>().sprite,
                         poolIndex = i,
                         objectindex = j,
-                        name = o[j].obj.name,
-                        category = o[j].obj.tag
+                        name = poolObjects[j].obj.name,
+                        category = poolObjects[j].obj.tag
                     });
             }
             return datas;
@@ -105,7 +105,7 @@ public class PipelineRequester : MonoBehaviour
                 spriteGenerateDialog.nextButton.onClick.AddListener(() => {
                     if (generatingNow) return;
 
-                    while (generatedIs.Contains(currentPool + 1)) {
+                    while (generatedPoolIndices.Contains(currentPool + 1)) {
                         currentPool++;
                     }
 
@@ -117,16 +117,16 @@ public class PipelineRequester : MonoBehaviour
                 });
 
                 for (int i = 0; i < objectPools.Count; i++) {
-                    GameObject g = Instantiate(buttonPrefab, spriteGenerateDialog.buttonLocation);
-                    g.name = objectPools[i].data.name;
-                    Button button = g.GetComponentInChildren<Button>();
-                    Text text = g.GetComponentInChildren<Text>();
+                    GameObject poolButton = Instantiate(buttonPrefab, spriteGenerateDialog.buttonLocation);
+                    poolButton.name = objectPools[i].data.name;
+                    Button button = poolButton.GetComponentInChildren<Button>();
+                    Text text = poolButton.GetComponentInChildren<Text>();
                     text.text = objectPools[i].data.name;
-                    int _i = i;
+                    int poolIndex = i;
                     button.onClick.AddListener(() => {
-                        generatedIs.Add(_i);
+                        generatedPoolIndices.Add(poolIndex);
                         button.enabled = false;
-                        objectPools[_i].GenerateTextures(!String.IsNullOrEmpty(input.text) ? input.text + " " + objectPools[_i].data.name : "");
+                        objectPools[poolIndex].GenerateTextures(!String.IsNullOrEmpty(input.text) ? input.text + " " + objectPools[poolIndex].data.name : "");
                     });
                 }
             }
@@ -169,21 +169,21 @@ public class PipelineRequester : MonoBehaviour
             }
             Debug.Log(queries.Count + "- " + spriteNames.Length);
             SemanticDB.Instance.GetImages(queries.ToArray(), spriteNames, wH, spriteNames, (textures, b64Strings) => {
-                List < string > left_sn = new List<string> ();
-                List < string > left_i = new List<string> ();
-                List < (int, int) > left_wH = new List<(int, int)> ();
+                List < string > leftSpriteNames = new List<string> ();
+                List < string > leftInputs = new List<string> ();
+                List < (int, int) > leftSizes = new List<(int, int)> ();
                 queries = new List<string>();
                 for (int i = 0; i < textures.Length; i++) {
                     if (textures[i] == null) {
-                        left_sn.Add(spriteNames[i]);
-                        left_i.Add(input[i]);
-                        left_wH.Add(wH[i]);
+                        leftSpriteNames.Add(spriteNames[i]);
+                        leftInputs.Add(input[i]);
+                        leftSizes.Add(wH[i]);
                         queries.Add(mapType + " " + prompts);
                     }
                 }
 
-                if (left_sn.Count > 0) {
-                    LoadImage (left_sn.ToArray(), left_i.ToArray(), left_wH.ToArray(), prompts, (generated, generatedB64) => {
+                if (leftSpriteNames.Count > 0) {
+                    LoadImage (leftSpriteNames.ToArray(), leftInputs.ToArray(), leftSizes.ToArray(), prompts, (generated, generatedB64) => {
                         for (int i = 0, k = 0; i < textures.Length; i++)
                             if (textures[i] == null) { textures[i] = generated[k]; b64Strings[i] = generatedB64[k++]; }
                         callback.Invoke(textures, b64Strings);
@@ -220,25 +220,25 @@ public class PipelineRequester : MonoBehaviour
         }
     }
 
-    public void LoadImage (string spriteNames, string input, (int, int)[] wH, string prompts, LoadImageCallback callback, string type, string split = "none", float guidance_scale = 7.5f, float strength = 0.8f, string req_type = "asset", bool bypassSemantic = false) {
+    public void LoadImage (string spriteName, string input, (int, int)[] wH, string prompts, LoadImageCallback callback, string type, string split = "none", float guidance_scale = 7.5f, float strength = 0.8f, string req_type = "asset", bool bypassSemantic = false) {
         if (ConstantVars.USE_SEMANTIC_SEARCH && !bypassSemantic) {
             string mapType = (string.IsNullOrEmpty(ArgumentReader.Instance.MapType) || ArgumentReader.Instance.MapType == "1") ? "forest" : "dungeon";
-            SemanticDB.Instance.GetImages(new string[] { mapType + " " + prompts}, new string[] { spriteNames }, wH , new string[] { spriteNames }, (textures, b64Strings) => {
-                List<string> left_sn = new List<string>();
-                List<string> left_i = new List<string>();
-                List<(int, int)> left_wH = new List<(int, int)>();
+            SemanticDB.Instance.GetImages(new string[] { mapType + " " + prompts}, new string[] { spriteName }, wH , new string[] { spriteName }, (textures, b64Strings) => {
+                List<string> leftSpriteNames = new List<string>();
+                List<string> leftInputs = new List<string>();
+                List<(int, int)> leftSizes = new List<(int, int)>();
                 List<string> queries = new List<string>();
                 for (int i = 0; i < textures.Length; i++) {
                     if (textures[i] == null) {
-                        left_sn.Add(spriteNames);
-                        left_i.Add(input);
-                        left_wH.Add(wH[i]);
+                        leftSpriteNames.Add(spriteName);
+                        leftInputs.Add(input);
+                        leftSizes.Add(wH[i]);
                         queries.Add(mapType + " " + prompts);
                     }
                 }
 
-                if (left_sn.Count > 0) {
-                    LoadImage(left_sn.ToArray(), left_i.ToArray(), left_wH.ToArray(), prompts, callback, type, split, guidance_scale, strength, req_type, bypassSemantic = true);
+                if (leftSpriteNames.Count > 0) {
+                    LoadImage(leftSpriteNames.ToArray(), leftInputs.ToArray(), leftSizes.ToArray(), prompts, callback, type, split, guidance_scale, strength, req_type, bypassSemantic = true);
                 }
                 else {
                     Debug.Log("calling callback");
@@ -252,27 +252,27 @@ public class PipelineRequester : MonoBehaviour
             }
             bool colourChanger = spriteGenerateDialog.isColourChangerOn();
             if (colourChanger) {
-                StartCoroutine(GetColourChangeHandler(spriteGenerateDialog.getModelURL(), ConstantVars.REM_BG_URL, new string[] { spriteNames }, new string[] { input }, type, prompts, wH, callback));
+                StartCoroutine(GetColourChangeHandler(spriteGenerateDialog.getModelURL(), ConstantVars.REM_BG_URL, new string[] { spriteName }, new string[] { input }, type, prompts, wH, callback));
             } else {
                 GetDescription(type, prompts, (description) => {
                     if (spriteGenerateDialog) {
                         if (spriteGenerateDialog.ShowGeneratedPromptToggle.isOn) {
-                            spriteGenerateDialog.ShowGeneratedPrompt(spriteNames, description);
+                            spriteGenerateDialog.ShowGeneratedPrompt(spriteName, description);
                         }
                     }
-                    StartCoroutine(GenerateImage(GetAIUrl, new string[] { spriteNames }, new string[] { input }, wH, description, callback, split, guidance_scale, strength, req_type));
+                    StartCoroutine(GenerateImage(GetAIUrl, new string[] { spriteName }, new string[] { input }, wH, description, callback, split, guidance_scale, strength, req_type));
                 });
             }
         }
     }
 
-    public void GenerateDescription (string type, string prompts, string spriteNames) {
+    public void GenerateDescription (string type, string prompts, string spriteName) {
         if (!spriteGenerateDialog.aiIsEnabled()) {
             return;
         } else
             GetDescription(type, prompts, (description) => {
                 if (spriteGenerateDialog.ShowGeneratedPromptToggle.isOn) {
-                    spriteGenerateDialog.ShowGeneratedPrompt(spriteNames, description);
+                    spriteGenerateDialog.ShowGeneratedPrompt(spriteName, description);
                 }
             });
     }
@@ -386,12 +386,12 @@ public class PipelineRequester : MonoBehaviour
 
     public void UpdateTextureForAllOfType(string spriteName) {
         spriteName = spriteName.GetCleanName();
-        string tempSN = spriteName;
+        string objectName = spriteName;
         spriteName = Regex.Replace(spriteName, @"\d", "").Trim();
         List<SpriteRenderer> rends = new List<SpriteRenderer>();
         for (int i = 0; i < objectPools.Count; i++) {
             if (spriteName == objectPools[i].data.name) {
-                rends = objectPools[i].getObjectsOfName(tempSN);
+                rends = objectPools[i].getObjectsOfName(objectName);
             }
         }
         if (rends.Count > 0) {
@@ -400,32 +400,32 @@ public class PipelineRequester : MonoBehaviour
                 (string[], string, float[], float[], string[]) input = pipelineInfoData.getAllInputImages(type);
                 int index = 0;
                 for (int i = 0; i < input.Item5.Length; i++) {
-                    if(input.Item5[i] == tempSN) {
+                    if(input.Item5[i] == objectName) {
                         index = i;
                         break;
                     }
                 }
-                var a = (input.Item1[index], input.Item2[index], input.Item3[index], input.Item4[index]);
-                (int, int)[] wH = new (int, int)[] {(((int)a.Item3),((int)a.Item4)) };
-                var t = textures[UnityEngine.Random.Range(0, textures.Length)]?.texture;
-                if (t == null) return;
-                spriteGenerateDialog.AddAIAction(spriteName, tempSN, rends[0].sprite);
+                var selectedInput = (input.Item1[index], input.Item2[index], input.Item3[index], input.Item4[index]);
+                (int, int)[] wH = new (int, int)[] {(((int)selectedInput.Item3),((int)selectedInput.Item4)) };
+                var texture = textures[UnityEngine.Random.Range(0, textures.Length)]?.texture;
+                if (texture == null) return;
+                spriteGenerateDialog.AddAIAction(spriteName, objectName, rends[0].sprite);
                 for (int i = 0; i < rends.Count; i++) {
-                    rends[i].sprite = Sprite.Create(t,new Rect(0,0,t.width,t.height),new Vector2(0.5f, 0.5f));  
+                    rends[i].sprite = Sprite.Create(texture,new Rect(0,0,texture.width,texture.height),new Vector2(0.5f, 0.5f));  
                 }
             };
             (string[], string, float[], float[], string[]) inputs = pipelineInfoData.getAllInputImages(type);
             int index = 0;
             for (int i = 0; i < inputs.Item5.Length; i++) {
-                if (inputs.Item5[i] == tempSN) {
+                if (inputs.Item5[i] == objectName) {
                     index = i;
                     break;
                 }
             }
-            var al = (inputs.Item1[index], inputs.Item2[index], inputs.Item3[index], inputs.Item4[index]);
-            (int, int)[] wwH = new (int, int)[] { (((int)al.Item3),((int)al.Item4)) };
+            var selectedInput = (inputs.Item1[index], inputs.Item2[index], inputs.Item3[index], inputs.Item4[index]);
+            (int, int)[] wH = new (int, int)[] { (((int)selectedInput.Item3),((int)selectedInput.Item4)) };
             Debug.Log("dada1");
-            LoadImage(type, al.Item1, wwH, GetPromptText + " " + type, callback, type);
+            LoadImage(type, selectedInput.Item1, wH, GetPromptText + " " + type, callback, type);
         }
     }
 
