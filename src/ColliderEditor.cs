@@ -37,8 +37,8 @@ public class ColliderEditor : MonoBehaviour
         spriteImg.sprite = sprite;
         this.poolIndex = poolIndex;
         this.objectIndex = objectIndex;
-        bool isPrebuild = (poolIndex != -1 && objectIndex != -1);
-        colliderId = isPrebuild ? poolIndex + "," + objectIndex : spriteId;
+        bool isPrebuilt = (poolIndex != -1 && objectIndex != -1);
+        colliderId = isPrebuilt ? poolIndex + "," + objectIndex : spriteId;
 
         StartCoroutine(GetCollider());
 

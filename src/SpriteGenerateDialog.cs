@@ -163,7 +163,7 @@ public class SpriteGenerateDialog : MonoBehaviour
         PipelineRequester.LoadImageCallback loadImageCallback = (TextureObject[] textures, string[] b64Strings) =>
         {
             _generating = false;
-            (string[] inputImages, string type, float[] widths, float[] heights, string[] names) = PipelineRequester.Instance.pipelineInfoData.getAllInputImages(input.Type);
+            (string[] inputImages, string reqType, float[] widths, float[] heights, string[] names) = PipelineRequester.Instance.pipelineInfoData.getAllInputImages(input.Type);
             int selectedInputIndex = 0;
             for (int i = 0; i < names.Length; i++)
             {
@@ -174,7 +174,7 @@ public class SpriteGenerateDialog : MonoBehaviour
                 }
             }
 
-            (string inputImageUrl, char tiletype, float width, float height) = (inputImages[selectedInputIndex], type[selectedInputIndex], widths[selectedInputIndex], heights[selectedInputIndex]);
+            (string inputImageUrl, char tiletype, float width, float height) = (inputImages[selectedInputIndex], reqType[selectedInputIndex], widths[selectedInputIndex], heights[selectedInputIndex]);
             (int, int)[] inputSize = new (int, int)[] { ((int)width, (int)height) };
             int index = UnityEngine.Random.Range(0, textures.Length);
             if (textures[index] == null) return;
@@ -203,7 +203,7 @@ public class SpriteGenerateDialog : MonoBehaviour
             }
         };
 
-        (string[] inputImages, string type, float[] widths, float[] heights, string[] names) = PipelineRequester.Instance.pipelineInfoData.getAllInputImages(input.Type);
+        (string[] inputImages, string reqType, float[] widths, float[] heights, string[] names) = PipelineRequester.Instance.pipelineInfoData.getAllInputImages(input.Type);
         int selectedInputIndex = 0;
         for (int i = 0; i < names.Length; i++)
         {
@@ -214,7 +214,7 @@ public class SpriteGenerateDialog : MonoBehaviour
             }
         }
 
-        (string inputImageUrl, char tiletype, float width, float height) = (inputImages[selectedInputIndex], type[selectedInputIndex], widths[selectedInputIndex], heights[selectedInputIndex]);
+        (string inputImageUrl, char tiletype, float width, float height) = (inputImages[selectedInputIndex], reqType[selectedInputIndex], widths[selectedInputIndex], heights[selectedInputIndex]);
         (int, int)[] inputSize = new (int, int)[] { ((int)width, (int)height) };
         print("dada2");
         PipelineRequester.Instance.LoadImage(input.Name, input.URL, inputSize, promptInput.text, loadImageCallback, input.Type, "none", 7.5f, 0.8f, "asset", false);
@@ -341,9 +341,9 @@ public class SpriteGenerateDialog : MonoBehaviour
         PipelineRequester.LoadImageCallback loadImageCallback = (TextureObject[] textures, string[] b64Strings) =>
         {
             _generating = false;
-            (string[] inputImages, string types, float[] widths, float[] heights, string[] names) =
+            (string[] inputImages, string reqType, float[] widths, float[] heights, string[] names) =
             PipelineRequester.Instance.pipelineInfoData.getAllInputImages(type);
-            (string inputImageUrl, char tiletype, float width, float height) = (inputImages[0], types[0], widths[0], heights[0]);
+            (string inputImageUrl, char tiletype, float width, float height) = (inputImages[0], reqType[0], widths[0], heights[0]);
             (int, int)[] inputSize = new (int, int)[] { ((int)width, (int)height) };
             int index = UnityEngine.Random.Range(0, textures.Length);
             if (textures[index] == null) return;
@@ -352,9 +352,9 @@ public class SpriteGenerateDialog : MonoBehaviour
             Sprite sprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 
             spriteName = spriteName.GetCleanName();
-            string tag = spriteName;
+            string objectName = spriteName;
             spriteName = Regex.Replace(spriteName, @"\d", string.Empty).Trim();
-            _actions.Push(new AIActions(spriteName, tag, rend.sprite));
+            _actions.Push(new AIActions(spriteName, objectName, rend.sprite));
 
             outputImage.sprite = sprite;
             TilePlacement tilePlacement = (TilePlacement)WorldBuilder.Instance.CurrentBiome;
@@ -365,9 +365,9 @@ public class SpriteGenerateDialog : MonoBehaviour
                 });
         };
 
-        (string[] inputImages, string types, float[] widths, float[] heights, string[] names) =
+        (string[] inputImages, string reqType, float[] widths, float[] heights, string[] names) =
             PipelineRequester.Instance.pipelineInfoData.getAllInputImages(type);
-        (string inputImageUrl, char tiletype, float width, float height) = (inputImages[0], types[0], widths[0], heights[0]);
+        (string inputImageUrl, char tiletype, float width, float height) = (inputImages[0], reqType[0], widths[0], heights[0]);
         (int, int)[] inputSize = new (int, int)[] { ((int)width, (int)height) };
         print("dada3");
         PipelineRequester.Instance.LoadImage(_spriteName, inputImageUrl, inputSize, PipelineRequester.Instance.GetPromptText + " " + type, loadImageCallback, type, "none", 7.5f, 0.8f, "asset", false);

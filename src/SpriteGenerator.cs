@@ -35,11 +35,11 @@ public class SpriteGenerator : MonoBehaviour
 
     private void LoadAvatarsOfOwner(string ownerId)
     {
-        StartCoroutine(avatarAPIHandler.GetAvatarIdsOf(ownerId, (List<AvatarId> avatarData) =>
+        StartCoroutine(avatarAPIHandler.GetAvatarIdsOf(ownerId, (List<AvatarId> avatarIds) =>
         {
-            if (avatarData != null)
+            if (avatarIds != null)
             {
-                foreach (AvatarId id in avatarData)
+                foreach (AvatarId id in avatarIds)
                 {
                     LoadAvatarData(id.Id);
                 }
@@ -87,9 +87,7 @@ public class SpriteGenerator : MonoBehaviour
         string prompt = promptField.text;
         if (string.IsNullOrEmpty(prompt)) return;
 
-        string baseUrl = "";
-
-        var url = baseUrl + "https://sprites.example/?s=" + Uri.EscapeDataString(prompt);
+        var url = "https://sprites.example/?s=" + Uri.EscapeDataString(prompt);
         OnLoadingStarted();
         StartCoroutine(GetImage(url, prompt));
     }
