@@ -15,7 +15,7 @@ public class EditItemObject : MonoBehaviour
     EditingUI eui;
     Color defaultColour;
 
-    public string _name { get; private set; }
+    public string itemName { get; private set; }
     public bool isProp { get; private set; }
     public int poolIndex { get; private set; }
     public int objectIndex { get; private set; }
@@ -24,10 +24,10 @@ public class EditItemObject : MonoBehaviour
 
     public string category { get; private set; }
 
-    public void Init(EditingUI eui, string _name, bool isProp, int poolIndex, int objectIndex, Sprite sprite, string spriteId, string category)
+    public void Init(EditingUI eui, string itemName, bool isProp, int poolIndex, int objectIndex, Sprite sprite, string spriteId, string category)
     {
         this.eui = eui;
-        this._name = _name;
+        this.itemName = itemName;
         this.isProp = isProp;
         this.poolIndex = poolIndex;
         this.objectIndex = objectIndex;

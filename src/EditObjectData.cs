@@ -7,7 +7,7 @@ public class EditObjectData
 {
     public Sprite sprite;
     public int poolIndex;
-    public int objectindex;
+    public int objectIndex;
     public string name;
     public string category;
 }

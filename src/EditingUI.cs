@@ -201,8 +201,7 @@ public class EditingUI : MonoBehaviour
         }
         else
         {
-            int index = prevLayer != null ? dropdown.options.FindIndex(IsPrevLayer) : 1;
-            dropdown.value = index;
+            dropdown.value = prevLayer != null ? dropdown.options.FindIndex(IsPrevLayer) : 1;
         }
 
         if (MouseEditor.Instance)
@@ -236,8 +235,7 @@ public class EditingUI : MonoBehaviour
 
     public void ChangeEditingLayerDropdown(int value)
     {
-        string name = dropdown.options[value].text;
-        ChangeEditingLayer(name);
+        ChangeEditingLayer(dropdown.options[value].text);
     }
 
     private void ChangeEditingLayer(string layerName)
@@ -310,9 +308,9 @@ public class EditingUI : MonoBehaviour
         for(int i=0;i<tileSprites.Length;i++)
         {
             GameObject obj = Instantiate(editItemPrefab, editItemLocationTiles);
-            EditItemObject tmp = obj.GetComponent<EditItemObject>();
-            tmp.Init(this, i == 0 ? "grass" : i == 1 ? "dirt" : "water", false, i, i, tileSprites[i], "", "Tile");
-            editItemObjects.Add(tmp);
+            EditItemObject eio = obj.GetComponent<EditItemObject>();
+            eio.Init(this, i == 0 ? "grass" : i == 1 ? "dirt" : "water", false, i, i, tileSprites[i], "", "Tile");
+            editItemObjects.Add(eio);
         }
 
         List<EditObjectData> objs = MouseEditor.Instance.getBiomeObjects;
@@ -320,7 +318,7 @@ public class EditingUI : MonoBehaviour
         {
             GameObject obj = Instantiate(editItemPrefab, editItemLocationProps);
             EditItemObject eio = obj.GetComponent<EditItemObject>();
-            eio.Init(this, objs[i].name, true, objs[i].poolIndex, objs[i].objectindex, objs[i].sprite, "", objs[i].category);
+            eio.Init(this, objs[i].name, true, objs[i].poolIndex, objs[i].objectIndex, objs[i].sprite, "", objs[i].category);
             editItemObjects.Add(eio);
         }
 
@@ -336,7 +334,7 @@ public class EditingUI : MonoBehaviour
                     AIDB.Instance.GetSpriteData(ids[i].id, data =>
                     {
                         string data64 = data.data;
-                        data64 = data64.Substring(22);
+                        data64 = data64.Substring(ConstantVars.B64_COUNT);
 
                         byte[] b = System.Convert.FromBase64String(data64);
 
@@ -405,7 +403,7 @@ public class EditingUI : MonoBehaviour
         {
             for (int i = 0; i < potentialObjects.Count; i++)
             {
-                if (potentialObjects[i]._name.ToLower().Contains(val.ToLower()))
+                if (potentialObjects[i].itemName.ToLower().Contains(val.ToLower()))
                 {
                     potentialObjects[i].gameObject.SetActive(true);
                 }

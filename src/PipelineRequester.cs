@@ -53,7 +53,7 @@ public class PipelineRequester : MonoBehaviour
                     datas.Add(new EditObjectData {
                         sprite = poolObjects[j].obj.GetComponent<SpriteRenderer>().sprite,
                         poolIndex = i,
-                        objectindex = j,
+                        objectIndex = j,
                         name = poolObjects[j].obj.name,
                         category = poolObjects[j].obj.tag
                     });
