@@ -59,25 +59,25 @@ public class SyncEditing : NetworkBehaviour
     /// <summary>
     /// Spawn a prop
     /// </summary>
-    /// <param name="_i">Index of the pool</param>
-    /// <param name="_j">Index of the object in the pool</param>
+    /// <param name="poolIndex">Index of the pool</param>
+    /// <param name="objectIndex">Index of the object in the pool</param>
     /// <param name="x">X position in the map array</param>
     /// <param name="y">Y position in the map array</param>
     /// <param name="spriteId">The sprite ID if applicable</param>
     /// <param name="addCollider">True if it should have a collider</param>
-    public void SpawnProp(int _i, int _j, float x, float y, string spriteId, bool addCollider)
+    public void SpawnProp(int poolIndex, int objectIndex, float x, float y, string spriteId, bool addCollider)
     {
-        CmdSpawnProp(_i, _j, x, y, spriteId, addCollider);
+        CmdSpawnProp(poolIndex, objectIndex, x, y, spriteId, addCollider);
     }
 
     [Command]
-    void CmdSpawnProp(int _i, int _j, float x, float y, string spriteId, bool addCollider)
+    void CmdSpawnProp(int poolIndex, int objectIndex, float x, float y, string spriteId, bool addCollider)
     {
-        RpcSpawnProp(_i, _j, x, y, spriteId, addCollider);
+        RpcSpawnProp(poolIndex, objectIndex, x, y, spriteId, addCollider);
 
         if (!NetworkClient.active)
         {
-            HandleSpawnProp(_i, _j, x, y, spriteId, addCollider);
+            HandleSpawnProp(poolIndex, objectIndex, x, y, spriteId, addCollider);
         }
     }
 
@@ -213,9 +213,9 @@ public class SyncEditing : NetworkBehaviour
     }
 
     [ClientRpc]
-    void RpcSpawnProp(int _i, int _j, float x, float y, string spriteId, bool addCollider)
+    void RpcSpawnProp(int poolIndex, int objectIndex, float x, float y, string spriteId, bool addCollider)
     {
-        HandleSpawnProp(_i, _j, x, y, spriteId, addCollider);
+        HandleSpawnProp(poolIndex, objectIndex, x, y, spriteId, addCollider);
     }
 
     [ClientRpc]
@@ -280,22 +280,22 @@ public class SyncEditing : NetworkBehaviour
         }
     }
 
-    void HandleSpawnProp(int _i, int _j, float x, float y, string spriteId, bool addCollider)
+    void HandleSpawnProp(int poolIndex, int objectIndex, float x, float y, string spriteId, bool addCollider)
     {
-        var o = PipelineRequester.Instance.GetSelectedObject(_i, _j);
-        var g = Instantiate(o.obj);
-        g.transform.position = new Vector3(x, y, 0);
-        g.layer = LayerMask.NameToLayer("Layer 1");
+        var objectToPool = PipelineRequester.Instance.GetSelectedObject(poolIndex, objectIndex);
+        var prop = Instantiate(objectToPool.obj);
+        prop.transform.position = new Vector3(x, y, 0);
+        prop.layer = LayerMask.NameToLayer("Layer 1");
 
-        var layerTransforms = g.GetComponentsInChildren<Transform>();
+        var layerTransforms = prop.GetComponentsInChildren<Transform>();
         for (int i = 0; i < layerTransforms.Length; i++)
             layerTransforms[i].gameObject.layer = LayerMask.NameToLayer("Layer 1");
 
-        var col = g.GetComponent<Collider2D>();
+        var col = prop.GetComponent<Collider2D>();
         if (col && !col.isTrigger)
             col.enabled = addCollider;
 
-        var rend = g.GetComponent<SpriteRenderer>();
+        var rend = prop.GetComponent<SpriteRenderer>();
         if (rend && !rend.sprite && !string.IsNullOrEmpty(spriteId))
         {
             AIDB.Instance.GetSpriteData(spriteId, (data) =>
@@ -312,18 +312,18 @@ public class SyncEditing : NetworkBehaviour
 
         if (SceneBiomeInfo.Instance.Biome == SceneBiome.Forest)
         {
-            var propUnderPerson = g.tag == "flower" || g.tag == "grass" ||
-                                  g.tag == "mashroom"
-                                  || g.tag == "rock" || g.tag == "lilies";
+            var propUnderPerson = prop.tag == "flower" || prop.tag == "grass" ||
+                                  prop.tag == "mashroom"
+                                  || prop.tag == "rock" || prop.tag == "lilies";
             var biome = ((TilePlacement)WorldBuilder.Instance.CurrentBiome);
-            g.GetComponent<SpriteRenderer>().sortingOrder =
+            prop.GetComponent<SpriteRenderer>().sortingOrder =
                 propUnderPerson ? 1 :
-                biome.maxY - Mathf.FloorToInt(y / 0.16f) + 1 < 3 ? 3 :
-                biome.maxY - Mathf.FloorToInt(y / 0.16f) + 1;
-            int orderLayer = g.GetComponent<SpriteRenderer>().sortingOrder;
+                biome.maxY - Mathf.FloorToInt(y / ConstantVars.TILE_SIZE) + 1 < 3 ? 3 :
+                biome.maxY - Mathf.FloorToInt(y / ConstantVars.TILE_SIZE) + 1;
+            int orderLayer = prop.GetComponent<SpriteRenderer>().sortingOrder;
 
-            biome.SetProp(g.name, g.transform.position.x, g.transform.position.y, orderLayer, addCollider, spriteId);
-            biome.AddProp(g);
+            biome.SetProp(prop.name, prop.transform.position.x, prop.transform.position.y, orderLayer, addCollider, spriteId);
+            biome.AddProp(prop);
         }
     }
 
@@ -440,8 +440,8 @@ public class SyncEditing : NetworkBehaviour
         {
             for (int j = 0; j < biome.ForestSize; j++)
             {
-                float x = i * 0.16f;
-                float y = j * 0.16f;
+                float x = i * ConstantVars.TILE_SIZE;
+                float y = j * ConstantVars.TILE_SIZE;
 
                 if (!biome.XYIsFree(x, y, i, j))
                     continue;
