@@ -16,7 +16,7 @@ public static class Utils
         {
             for (int j = 0; j <= input.GetUpperBound(1); j++)
             {
-                result[writeIndex] = (int)input[i, j];
+                result[writeIndex] = input[i, j];
                 writeIndex++;
             }
         }
@@ -30,7 +30,7 @@ public static class Utils
         {
             for (int j = 0; j < grid[i].Length; j++)
             {
-                val = val + (int)grid[i][j] + " ";
+                val = val + grid[i][j] + " ";
             }
             val += "\n";
         }
@@ -44,7 +44,7 @@ public static class Utils
         {
             for (int j = 0; j < grid[i].Count; j++)
             {
-                val = val + (int)grid[i][j] + " ";
+                val = val + grid[i][j] + " ";
             }
             val += "\n";
         }

@@ -11,8 +11,7 @@ namespace Extensions
         public static T DeepCopy<T>(this T inputObject)
         {
             var json = JsonHelper.SerializeObject(inputObject);
-            var copyObject = JsonHelper.DeserializeObject<T>(json);
-            return copyObject;
+            return JsonHelper.DeserializeObject<T>(json);
         }
     }
 }

@@ -14,9 +14,7 @@ namespace Extensions
 
             culture.NumberFormat.CurrencyDecimalSeparator = ".";
 
-            var value = float.Parse(input, NumberStyles.Any, culture);
-
-            return value;
+            return float.Parse(input, NumberStyles.Any, culture);
         }
     }
 }

@@ -33,9 +33,7 @@ namespace Extensions
 
             var y = UnityEngine.Random.Range(minimumY, maximumY);
 
-            var vector2 = new Vector2(x, y);
-
-            return vector2;
+            return new Vector2(x, y);
         }
         
         public static Vector2Int RoundToVector2Int(this Vector2 vector2)

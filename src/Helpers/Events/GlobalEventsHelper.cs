@@ -80,9 +80,9 @@ namespace Helpers.Events
         /// <summary>
         /// The argument is passed on unchanged as the Vector2Int of the grid-moved event.
         /// </summary>
-        public static void InvokeOnWorldBuildingGridMoved(Vector2Int pointerEventData)
+        public static void InvokeOnWorldBuildingGridMoved(Vector2Int offset)
         {
-            OnWorldBuildingGridMovedEvent?.Invoke(pointerEventData);
+            OnWorldBuildingGridMovedEvent?.Invoke(offset);
         }
 
         public static void InvokeOnObjectsCollectionSelected()
