@@ -17,13 +17,13 @@ namespace UI
 		}
 		public void SetCorners(Vector2 selectionBottomLeftCorner, Vector2 selectionTopRightCorner)
 		{
-			Vector2 leftHandPosition = Vector2.Lerp(selectionBottomLeftCorner, selectionTopRightCorner, 0.5f);
+			Vector2 centerPosition = Vector2.Lerp(selectionBottomLeftCorner, selectionTopRightCorner, 0.5f);
 
-			float Width = Mathf.Abs(selectionTopRightCorner.x - selectionBottomLeftCorner.x);
-			float Height = Mathf.Abs(selectionTopRightCorner.y - selectionBottomLeftCorner.y);
-			Vector2 sizeDelta = new Vector2(Width, Height);
+			float width = Mathf.Abs(selectionTopRightCorner.x - selectionBottomLeftCorner.x);
+			float height = Mathf.Abs(selectionTopRightCorner.y - selectionBottomLeftCorner.y);
+			Vector2 sizeDelta = new Vector2(width, height);
 
-			_rectTransform.anchoredPosition = leftHandPosition;
+			_rectTransform.anchoredPosition = centerPosition;
 			_rectTransform.sizeDelta = sizeDelta;
 		}
 	}

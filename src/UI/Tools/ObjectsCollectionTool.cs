@@ -23,7 +23,7 @@ namespace UI.Tools
 
         private void Awake()
         {
-            GlobalEventsHelper.OnObjectPlacementToolGridLockChangedEvent += OnObjectPlacementToolGridLock;
+            GlobalEventsHelper.OnObjectPlacementToolGridLockChangedEvent += OnObjectPlacementToolGridLockChanged;
             GlobalEventsHelper.OnObjectToPlaceSelectedEvent += OnObjectToPlaceSelected;
             GlobalEventsHelper.OnMassReplacementCommandIssuedEvent += OnMassReplacementCommandIssued;
         }
@@ -97,7 +97,7 @@ namespace UI.Tools
             CanHighlightCells = _currentCellItem != null && _isGridLocked;
         }
 
-        private void OnObjectPlacementToolGridLock(bool isGridLocked)
+        private void OnObjectPlacementToolGridLockChanged(bool isGridLocked)
         {
             _isGridLocked = isGridLocked;
 
@@ -120,7 +120,7 @@ namespace UI.Tools
         
         private void OnDestroy()
         {
-            GlobalEventsHelper.OnObjectPlacementToolGridLockChangedEvent -= OnObjectPlacementToolGridLock;
+            GlobalEventsHelper.OnObjectPlacementToolGridLockChangedEvent -= OnObjectPlacementToolGridLockChanged;
             GlobalEventsHelper.OnObjectToPlaceSelectedEvent -= OnObjectToPlaceSelected;
             GlobalEventsHelper.OnMassReplacementCommandIssuedEvent -= OnMassReplacementCommandIssued;
         }

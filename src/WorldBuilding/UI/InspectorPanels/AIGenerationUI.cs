@@ -56,7 +56,7 @@ namespace WorldBuilding.UI.InspectorPanels
 				);
 
 				string uniqueId = Guid.NewGuid().ToString().Replace("-", "");
-				string spritePath = $"sprite_idimage/png" + $"{uniqueId}";
+				string spritePath = $"sprite_idimage/png{uniqueId}";
 
 				SpriteLoader.AddSprite(spritePath, generatedSprite);
 
@@ -101,7 +101,7 @@ namespace WorldBuilding.UI.InspectorPanels
 			panelObject.SetActive(false);
 		}
 
-		private void OnUpdateUI()
+		private void OnOpenAIUI()
 		{
 			if(panelObject.activeSelf)
 			{
@@ -120,14 +120,14 @@ namespace WorldBuilding.UI.InspectorPanels
 
 			generateButton.onClick.AddListener(OnGenerateButtonClicked);
 			closeButton.onClick.AddListener(Hide);
-			GlobalEventsHelper.OnOpenAIUIEvent += OnUpdateUI;
+			GlobalEventsHelper.OnOpenAIUIEvent += OnOpenAIUI;
 			
 		}
 
 		private void OnDisable()
 		{
 
-			GlobalEventsHelper.OnOpenAIUIEvent -= OnUpdateUI;
+			GlobalEventsHelper.OnOpenAIUIEvent -= OnOpenAIUI;
 			generateButton.onClick.RemoveListener(OnGenerateButtonClicked);
 			closeButton.onClick.RemoveListener(Hide);
 		}

@@ -41,7 +41,7 @@ namespace WorldBuilding.UI.InspectorPanels
 			canvasGroup.Disable();
 		}
 
-		private void WorldBuildingCellsRangeSelected(WorldCellsRangeModel cellsRangeModel)
+		private void OnWorldBuildingCellsRangeSelected(WorldCellsRangeModel cellsRangeModel)
 		{
 			if(cellsRangeModel?.Cells.Count == 0)
 			{
@@ -60,13 +60,13 @@ namespace WorldBuilding.UI.InspectorPanels
 
 		private void OnEnable()
 		{
-			GlobalEventsHelper.OnWorldBuildingCellsRangeSelectedEvent += WorldBuildingCellsRangeSelected;
+			GlobalEventsHelper.OnWorldBuildingCellsRangeSelectedEvent += OnWorldBuildingCellsRangeSelected;
 			GlobalEventsHelper.OnWorldBuildingCellsRangeUnselectedEvent += OnWorldBuildingCellsRangeUnselected;
 		}
 
 		private void OnDisable()
 		{
-			GlobalEventsHelper.OnWorldBuildingCellsRangeSelectedEvent -= WorldBuildingCellsRangeSelected;
+			GlobalEventsHelper.OnWorldBuildingCellsRangeSelectedEvent -= OnWorldBuildingCellsRangeSelected;
 			GlobalEventsHelper.OnWorldBuildingCellsRangeUnselectedEvent -= OnWorldBuildingCellsRangeUnselected;
 		}
 	}

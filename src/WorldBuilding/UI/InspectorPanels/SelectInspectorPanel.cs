@@ -99,9 +99,8 @@ namespace WorldBuilding.UI.InspectorPanels
 		private void RefreshScaleText()
 		{
 			int pixelsPerUnit = 16;
-			float data = Data.Scalable.ScaleMultiplier;
-			int calculation = (int)(pixelsPerUnit * Data.Scalable.ScaleMultiplier);
-			scaleText.text = $"Tile size: {calculation}x{calculation}";
+			int tileSizeInPixels = (int)(pixelsPerUnit * Data.Scalable.ScaleMultiplier);
+			scaleText.text = $"Tile size: {tileSizeInPixels}x{tileSizeInPixels}";
 		}
 
 		private void Show()
