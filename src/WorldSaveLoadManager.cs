@@ -21,9 +21,9 @@ public static class WorldSaveLoadManager
     
     public static void Save(WorldGridModel gridModel)
     {
-        string test = JsonHelper.SerializeObject(gridModel);
-        Debug.Log(test);
-        SceneSLSystem.Instance.SaveBiome(test, true);
+        string json = JsonHelper.SerializeObject(gridModel);
+        Debug.Log(json);
+        SceneSLSystem.Instance.SaveBiome(json, true);
     }
 
     public static void GetWorldsToLoad(Action<WorldGridModel[]> callback)

@@ -26,7 +26,7 @@ namespace WorldBuilding
             
             Data.PlayerCollider.OnIsEnabledChangedEvent += OnPlayerColliderIsEnabledChanged;
             Data.Positionable.OnPositionChangedEvent += OnPositionChanged;
-            Data.SpriteHolder.OnSpriteAddressableChangedEvent += OnSpriteIdChanged;
+            Data.SpriteHolder.OnSpriteAddressableChangedEvent += OnSpriteAddressableChanged;
             Data.SpriteHolder.OnSortingOrderChangedEvent += OnSortingOrderChanged;
             Data.Highlightable.OnIsSelectedChangedEvent += OnIsHighlightedChanged;
             Data.Selectable.OnIsSelectedChangedEvent += OnIsSelectedChanged;
@@ -42,7 +42,7 @@ namespace WorldBuilding
             
             Data.PlayerCollider.OnIsEnabledChangedEvent -= OnPlayerColliderIsEnabledChanged;
             Data.Positionable.OnPositionChangedEvent -= OnPositionChanged;
-            Data.SpriteHolder.OnSpriteAddressableChangedEvent -= OnSpriteIdChanged;
+            Data.SpriteHolder.OnSpriteAddressableChangedEvent -= OnSpriteAddressableChanged;
             Data.SpriteHolder.OnSortingOrderChangedEvent -= OnSortingOrderChanged;
             Data.Highlightable.OnIsSelectedChangedEvent -= OnIsHighlightedChanged;
             Data.Selectable.OnIsSelectedChangedEvent -= OnIsSelectedChanged;
@@ -91,7 +91,7 @@ namespace WorldBuilding
             RefreshGameObjectName();
         }
 
-        private void OnSpriteIdChanged() => RefreshSprite();
+        private void OnSpriteAddressableChanged() => RefreshSprite();
         private void OnSortingOrderChanged() => RefreshSpriteSortingOrder();
 
         private void OnIsHighlightedChanged() => OnIsSelectedChanged();

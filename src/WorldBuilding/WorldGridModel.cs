@@ -177,9 +177,9 @@ namespace WorldBuilding
             for (int index = 0; index < Cells.Count; index++)
             {
                 Vector2 position = Cells[index].Positionable.Position;
-                Vector2 offsidedPosition = position + offset;
+                Vector2 offsetPosition = position + offset;
 
-                Cells[index].Positionable.SetPosition(offsidedPosition);
+                Cells[index].Positionable.SetPosition(offsetPosition);
             }
         }
 

@@ -60,7 +60,7 @@ namespace WorldBuilding.UI
             _uiDragHelper.OnDragEvent += OnDrag;
             _uiDragHelper.OnEndDragEvent += OnEndDrag;
 
-            GlobalEventsHelper.OnWorldBuildingCellsRangeSelectedEvent += OnWorldBuildingCellsRangeSelectedEvent;
+            GlobalEventsHelper.OnWorldBuildingCellsRangeSelectedEvent += OnWorldBuildingCellsRangeSelected;
             GlobalEventsHelper.OnWorldBuildingCellsRangeUnselectedEvent += OnWorldBuildingCellsRangeUnselected;
             GlobalEventsHelper.OnWorldItemSelectedEvent += OnWorldItemSelected;
             GlobalEventsHelper.OnWorldItemUnselectedEvent += OnWorldItemUnselected;
@@ -78,7 +78,7 @@ namespace WorldBuilding.UI
             _selectedWorldCellsModels = null;
         }
 
-        private void OnWorldBuildingCellsRangeSelectedEvent(WorldCellsRangeModel rangeModel)
+        private void OnWorldBuildingCellsRangeSelected(WorldCellsRangeModel rangeModel)
         {
             if (rangeModel?.Cells == null)
             {
@@ -120,8 +120,8 @@ namespace WorldBuilding.UI
 
             for (int i = 0; i < _selectedWorldCellsModels.Length; i++)
             {
-                var currentIsFlippedHorizontallyVariable = _selectedWorldCellsModels[i].Flippable.IsFlippedHorizontally;
-                _selectedWorldCellsModels[i].Flippable.SetIsFlippedHorizontally(!currentIsFlippedHorizontallyVariable);
+                var isFlippedHorizontally = _selectedWorldCellsModels[i].Flippable.IsFlippedHorizontally;
+                _selectedWorldCellsModels[i].Flippable.SetIsFlippedHorizontally(!isFlippedHorizontally);
             }
         }
 
@@ -134,8 +134,8 @@ namespace WorldBuilding.UI
 
             for (int i = 0; i < _selectedWorldCellsModels.Length; i++)
             {
-                var currentIsFlippedVerticallyVariable = _selectedWorldCellsModels[i].Flippable.IsFlippedVertically;
-                _selectedWorldCellsModels[i].Flippable.SetIsFlippedVertically(!currentIsFlippedVerticallyVariable);
+                var isFlippedVertically = _selectedWorldCellsModels[i].Flippable.IsFlippedVertically;
+                _selectedWorldCellsModels[i].Flippable.SetIsFlippedVertically(!isFlippedVertically);
             }
         }
 
@@ -235,7 +235,7 @@ namespace WorldBuilding.UI
             _uiDragHelper.OnDragEvent -= OnDrag;
             _uiDragHelper.OnEndDragEvent -= OnEndDrag;
 
-            GlobalEventsHelper.OnWorldBuildingCellsRangeSelectedEvent -= OnWorldBuildingCellsRangeSelectedEvent;
+            GlobalEventsHelper.OnWorldBuildingCellsRangeSelectedEvent -= OnWorldBuildingCellsRangeSelected;
             GlobalEventsHelper.OnWorldBuildingCellsRangeUnselectedEvent -= OnWorldBuildingCellsRangeUnselected;
             GlobalEventsHelper.OnWorldItemSelectedEvent -= OnWorldItemSelected;
             GlobalEventsHelper.OnWorldItemUnselectedEvent -= OnWorldItemUnselected;
