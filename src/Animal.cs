@@ -35,8 +35,7 @@ public class Animal : MonoBehaviour
         if (!target)
             return;
 
-        Vector2 dir = new Vector2();
-        dir = (target.position - transform.position);
+        Vector2 dir = target.position - transform.position;
         dir.Normalize();
         var dist = Vector2.Distance(target.position, transform.position);
         moving = (dist > maxDistance);

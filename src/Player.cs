@@ -60,8 +60,7 @@ public class Player : NetworkBehaviour
     {
         if (isLocalPlayer)
         {
-            var _camera = Instantiate(miniMapCameraObject, transform);
-            miniMapCamera = _camera.GetComponent<Camera>();
+            miniMapCamera = Instantiate(miniMapCameraObject, transform).GetComponent<Camera>();
             miniMapCamera.targetTexture = miniMapTexture;
         }
 

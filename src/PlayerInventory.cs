@@ -69,9 +69,9 @@ public class PlayerInventory : NetworkBehaviour
     private bool currentSlotIsWeapon => currentObject && currentObject.GetComponent<Weapon>();
 
     [Command]
-    private void CmdSetItemInSlot(int i, int j)
+    private void CmdSetItemInSlot(int slot, int itemId)
     {
-        SetItemInSlot(i, j);
+        SetItemInSlot(slot, itemId);
     }
 
     private GameObject getItemPrefab(int itemId)
@@ -122,9 +122,9 @@ public class PlayerInventory : NetworkBehaviour
     }
 
     [ClientRpc]
-    private void RpcUpdateItemInCurrentSlot(int itemId)
+    private void RpcUpdateItemInCurrentSlot(int slot)
     {
-        SetCurrentSlot(-1, itemId);
+        SetCurrentSlot(-1, slot);
     }
 
     private void SetCurrentSlot(int oldSlot, int newSlot)

@@ -18,7 +18,6 @@ public class TypeWriterEffect : MonoBehaviour
     private IEnumerator ShowText()
     {
         TextMeshProUGUI textComponent = GetComponent<TextMeshProUGUI>();
-        ScrollRect scrollRect = GetComponentInParent<ScrollRect>();
 
         for (int i = 0; i <= fullText.Length + 1; i++)
         {

@@ -62,9 +62,9 @@ public class VoiceManager : MonoBehaviour
         return recorder.recording;
     }
 
-    private void RecordFailedEvent(string obj)
+    private void RecordFailedEvent(string error)
     {
-        print("RecordFailedEvent: " + obj);
+        print("RecordFailedEvent: " + error);
     }
     public void ToggleListener()
     {
